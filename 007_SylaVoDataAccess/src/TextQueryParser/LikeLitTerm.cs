@@ -1,0 +1,18 @@
+namespace SylaVo.DataAccess.TextQueryParser
+{
+    /// <summary>
+    /// Leaf term; for quoted tokens the edge quotes are already stripped.
+    /// </summary>
+    public class LikeLitTerm : IQueryTerm
+    {
+        public LikeLitTerm(string text)
+        {
+            Text = text;
+        }
+
+        public string Text { get; }
+
+        public void GenerateQuery(IQueryGenerator generator)
+        { generator.GenerateLikeLitQuery(this); }
+    }
+}
