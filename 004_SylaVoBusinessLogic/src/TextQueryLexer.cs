@@ -12,31 +12,31 @@ namespace SylaVo.BusinessLogic
         private readonly Dictionary<TokenType, Regex> patterns;
         private int index;
         /// <summary>
-        /// Simple mode has no operators or brackets. Parentheses stay inside a SimpleTerm, and a
+        /// Simple mode has no operators or brackets. Parentheses stay inside a LikeLit, and a
         /// quote without its closing partner matches nothing, so MoveNext throws.
         /// </summary>
         private static readonly Dictionary<global::SylaVo.DataAccess.TextQueryParser.ParseToken.TokenType, System.Text.RegularExpressions.Regex> SimplePatterns = new Dictionary<global::SylaVo.DataAccess.TextQueryParser.ParseToken.TokenType, System.Text.RegularExpressions.Regex>
         {
-            { TokenType.SimpleTerm, new Regex("^[^\"\\s]+") },
-            { TokenType.SimpleQuoted, new Regex("^\"[^\"]+\"") }
+            { TokenType.LikeLit, new Regex("^[^\"\\s]+") },
+            { TokenType.QuotedLikeLit, new Regex("^\"[^\"]+\"") }
         };
         /// <summary>
-        /// The first matching entry wins, so the keywords and the wildcard forms Term and Quoted
-        /// are listed before SimpleTerm and SimpleQuoted, which would also match them. Term and
-        /// Quoted need at least one *, ? or [..] group, so "lov*" is a Term and "love" a
-        /// SimpleTerm. \b keeps "ORDER" a term rather than OR.
+        /// The first matching entry wins, so the keywords and the wildcard forms GlobLit and QuotedGlobLit
+        /// are listed before LikeLit and QuotedLikeLit, which would also match them. GlobLit and
+        /// QuotedGlobLit need at least one *, ? or [..] group, so "lov*" is a GlobLit and "love" a
+        /// LikeLit. \b keeps "ORDER" a term rather than OR.
         /// </summary>
         private static readonly Dictionary<global::SylaVo.DataAccess.TextQueryParser.ParseToken.TokenType, System.Text.RegularExpressions.Regex> AdvancedPatterns = new Dictionary<global::SylaVo.DataAccess.TextQueryParser.ParseToken.TokenType, System.Text.RegularExpressions.Regex>
         {
             { TokenType.Or, new Regex("^OR\\b", RegexOptions.IgnoreCase) },
             { TokenType.And, new Regex("^AND\\b", RegexOptions.IgnoreCase) },
             { TokenType.Not, new Regex("^NOT\\b", RegexOptions.IgnoreCase) },
-            { TokenType.OpenBracket, new Regex("^\\(") },
-            { TokenType.CloseBracket, new Regex("^\\)") },
-            { TokenType.Term, new Regex("^[^\"()\\s]*(((\\[[^[\"\\]\\s]+\\])|\\*|\\?)[^\"()\\s]*)+") },
-            { TokenType.Quoted, new Regex("^\"[^\"]*(((\\[[^[\"\\]]+\\])|\\*|\\?)[^\"]*)+\"") },
-            { TokenType.SimpleTerm, new Regex("^[^\"()\\s]+") },
-            { TokenType.SimpleQuoted, new Regex("^\"[^\"]+\"") }
+            { TokenType.LParen, new Regex("^\\(") },
+            { TokenType.RParen, new Regex("^\\)") },
+            { TokenType.GlobLit, new Regex("^[^\"()\\s]*(((\\[[^[\"\\]\\s]+\\])|\\*|\\?)[^\"()\\s]*)+") },
+            { TokenType.QuotedGlobLit, new Regex("^\"[^\"]*(((\\[[^[\"\\]]+\\])|\\*|\\?)[^\"]*)+\"") },
+            { TokenType.LikeLit, new Regex("^[^\"()\\s]+") },
+            { TokenType.QuotedLikeLit, new Regex("^\"[^\"]+\"") }
         };
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace SylaVo.BusinessLogic
 
         public bool MoveNext()
         {
-            var token = TokenType.None;
+            var token = TokenType.Invalid;
             if (this.index < this.query.Length)
             {
                 var input = this.query.Substring(this.index);
@@ -73,7 +73,7 @@ namespace SylaVo.BusinessLogic
                     }
                 }
 
-                if (token == TokenType.None)
+                if (token == TokenType.Invalid)
                     throw new InvalidOperationException("Invalid search filter after \"" + this.query.Substring(0, this.index) + "\".");
 
                 // Patterns are anchored with ^, so the match starts at index and its length is

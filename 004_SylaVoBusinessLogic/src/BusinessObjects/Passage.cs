@@ -22,7 +22,7 @@ namespace SylaVo.BusinessLogic.BusinessObjects
         /// <summary>
         /// The default is Genesis 1:1 alone; wholeBible spans Genesis 1:1 to Revelation 22:21.
         /// </summary>
-        public Passage(bool wholeBible = false) : this(new Reference(Constants.Book.Genesis, 1, 1), wholeBible ? new Reference(Constants.Book.Revelation, 22, 21) : new Reference(Constants.Book.Genesis, 1, 1))
+        public Passage(bool wholeBible = false) : this(new Reference(Constants.Book.GENESIS, 1, 1), wholeBible ? new Reference(Constants.Book.REVELATION, 22, 21) : new Reference(Constants.Book.GENESIS, 1, 1))
         {
         }
 

@@ -1,6 +1,6 @@
 using System;
 using SylaVo.DataAccess.Models.Entities;
-using SylaVo.DataAccess.MiroviaRepository;
+using static SylaVo.DataAccess.MiroviaRepository;
 
 namespace SylaVo.BusinessLogic.BusinessObjects
 {

@@ -1,5 +1,5 @@
 using SylaVo.DataAccess.Models.Entities;
-using SylaVo.DataAccess.MiroviaRepository;
+using static SylaVo.DataAccess.MiroviaRepository;
 
 namespace SylaVo.BusinessLogic.BusinessObjects
 {
