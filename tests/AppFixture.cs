@@ -16,7 +16,7 @@ namespace SylaVo.Tests
 
         public AppFixture()
         {
-            Application.Start(DataDir);
+            global::Android.App.Application.Start(DataDir);
             MiroviaSqlCpDatabase.Initialize(Context);
             MiroviaRepository.Initialize(MiroviaSqlCpDatabase.AppSystemDb);
         }

@@ -83,7 +83,7 @@ namespace SylaVo.Application.Android
 			// Sorting and merging is skipped when the list is null or empty; on null the
 			// ReadOnlyCollection constructor throws.
 			var resultPassages = sort && (passages?.Any() == true) ?
-				passages.SortAndMerge().ToList() : passages;
+				Passage.SortAndMerge(passages).ToList() : passages;
 			return new ReadOnlyCollection<Passage>(resultPassages);
 		}
 

@@ -20,8 +20,6 @@ using Java.IO;
 using Android.Content.PM;
 using Android.Provider;
 using SylaVo.BusinessLogic.BusinessObjects;
-using SylaVo.BusinessLogic.BusinessObjects.OsisHandling;
-using SylaVo.BusinessLogic.Enum;
 using SylaVo.Data.SqlContentProvider;
 using SylaVo.DataAccess;
 using SylaVo.DataAccess.Models.Entities;

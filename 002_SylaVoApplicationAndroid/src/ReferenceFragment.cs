@@ -4,7 +4,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using SylaVo.BusinessLogic.BusinessObjects;
-using SylaVo.BusinessLogic.Constants;
+using static SylaVo.BusinessLogic.Constants;
 using SylaVo.DataAccess;
 using SylaVo.DataAccess.Models.Entities;
 

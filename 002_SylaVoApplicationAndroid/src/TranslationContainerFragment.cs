@@ -68,13 +68,13 @@ namespace SylaVo.Application.Android
             var translation = lstTranslationsAdapter[position];
             switch (action)
             {
-                case Resource.Id.action_select_translation:
+                case int id when id == Resource.Id.action_select_translation:
                     SelectTranslation(position);
                     break;
-                case Resource.Id.action_view_translation:
+                case int id when id == Resource.Id.action_view_translation:
                     ClickViewTranslation?.Invoke(this, new TranslationSelectedEventArgs(position));
                     break;
-                case Resource.Id.action_delete_translation:
+                case int id when id == Resource.Id.action_delete_translation:
                     ClickDeleteTranslation?.Invoke(this, new TranslationSelectedEventArgs(position));
                     break;
             }

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
-using SylaVo.BusinessLogic.BusinessObjects.OsisHandling;
 using SylaVo.DataAccess;
 using SylaVo.DataAccess.Models.Entities;
 

@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using SylaVo.BusinessLogic.Constants;
+using static SylaVo.BusinessLogic.Constants;
 using SylaVo.BusinessLogic.Reader;
 
 namespace SylaVo.Application.Android.Reader
@@ -31,77 +31,76 @@ namespace SylaVo.Application.Android.Reader
 				// AppManager already set and skips this block.
 				if (ReaderManager.AppManager == null)
 				{
-					// Each of the 66 Book values is paired with its localized resource string. The
-					// order follows the BookNName numbering, from Book1Name for Genesis to
-					// Book66Name for Revelation.
+					// Each of the 66 Book values is paired with its localized resource string, from
+					// genesis_name for Genesis to revelation_name for Revelation.
 					Dictionary<Book, string> books = new()
 					{
-						{ Book.Genesis, this.GetString(Resource.String.Book1Name) },
-						{ Book.Exodus, this.GetString(Resource.String.Book2Name) },
-						{ Book.Leviticus, this.GetString(Resource.String.Book3Name) },
-						{ Book.Numbers, this.GetString(Resource.String.Book4Name) },
-						{ Book.Deuteronomy, this.GetString(Resource.String.Book5Name) },
-						{ Book.Joshua, this.GetString(Resource.String.Book6Name) },
-						{ Book.Judges, this.GetString(Resource.String.Book7Name) },
-						{ Book.Ruth, this.GetString(Resource.String.Book8Name) },
-						{ Book.First_Samuel, this.GetString(Resource.String.Book9Name) },
-						{ Book.Second_Samuel, this.GetString(Resource.String.Book10Name) },
-						{ Book.First_Kings, this.GetString(Resource.String.Book11Name) },
-						{ Book.Second_Kings, this.GetString(Resource.String.Book12Name) },
-						{ Book.First_Chronicles, this.GetString(Resource.String.Book13Name) },
-						{ Book.Second_Chronicles, this.GetString(Resource.String.Book14Name) },
-						{ Book.Ezra, this.GetString(Resource.String.Book15Name) },
-						{ Book.Nehemiah, this.GetString(Resource.String.Book16Name) },
-						{ Book.Esther, this.GetString(Resource.String.Book17Name) },
-						{ Book.Job, this.GetString(Resource.String.Book18Name) },
-						{ Book.Psalms, this.GetString(Resource.String.Book19Name) },
-						{ Book.Proverbs, this.GetString(Resource.String.Book20Name) },
-						{ Book.Ecclesiastes, this.GetString(Resource.String.Book21Name) },
-						{ Book.Song_of_Solomon, this.GetString(Resource.String.Book22Name) },
-						{ Book.Isaiah, this.GetString(Resource.String.Book23Name) },
-						{ Book.Jeremiah, this.GetString(Resource.String.Book24Name) },
-						{ Book.Lamentations, this.GetString(Resource.String.Book25Name) },
-						{ Book.Ezekiel, this.GetString(Resource.String.Book26Name) },
-						{ Book.Daniel, this.GetString(Resource.String.Book27Name) },
-						{ Book.Hosea, this.GetString(Resource.String.Book28Name) },
-						{ Book.Joel, this.GetString(Resource.String.Book29Name) },
-						{ Book.Amos, this.GetString(Resource.String.Book30Name) },
-						{ Book.Obadiah, this.GetString(Resource.String.Book31Name) },
-						{ Book.Jonah, this.GetString(Resource.String.Book32Name) },
-						{ Book.Micah, this.GetString(Resource.String.Book33Name) },
-						{ Book.Nahum, this.GetString(Resource.String.Book34Name) },
-						{ Book.Habakkuk, this.GetString(Resource.String.Book35Name) },
-						{ Book.Zephaniah, this.GetString(Resource.String.Book36Name) },
-						{ Book.Haggai, this.GetString(Resource.String.Book37Name) },
-						{ Book.Zechariah, this.GetString(Resource.String.Book38Name) },
-						{ Book.Malachi, this.GetString(Resource.String.Book39Name) },
-						{ Book.Matthew, this.GetString(Resource.String.Book40Name) },
-						{ Book.Mark, this.GetString(Resource.String.Book41Name) },
-						{ Book.Luke, this.GetString(Resource.String.Book42Name) },
-						{ Book.John, this.GetString(Resource.String.Book43Name) },
-						{ Book.Acts, this.GetString(Resource.String.Book44Name) },
-						{ Book.Romans, this.GetString(Resource.String.Book45Name) },
-						{ Book._1_Corinthians, this.GetString(Resource.String.Book46Name) },
-						{ Book._2_Corinthians, this.GetString(Resource.String.Book47Name) },
-						{ Book.Galatians, this.GetString(Resource.String.Book48Name) },
-						{ Book.Ephesians, this.GetString(Resource.String.Book49Name) },
-						{ Book.Philippians, this.GetString(Resource.String.Book50Name) },
-						{ Book.Colossians, this.GetString(Resource.String.Book51Name) },
-						{ Book._1_Thessalonians, this.GetString(Resource.String.Book52Name) },
-						{ Book._2_Thessalonians, this.GetString(Resource.String.Book53Name) },
-						{ Book._1_Timothy, this.GetString(Resource.String.Book54Name) },
-						{ Book._2_Timothy, this.GetString(Resource.String.Book55Name) },
-						{ Book.Titus, this.GetString(Resource.String.Book56Name) },
-						{ Book.Philemon, this.GetString(Resource.String.Book57Name) },
-						{ Book.Hebrews, this.GetString(Resource.String.Book58Name) },
-						{ Book.James, this.GetString(Resource.String.Book59Name) },
-						{ Book._1_Peter, this.GetString(Resource.String.Book60Name) },
-						{ Book._2_Peter, this.GetString(Resource.String.Book61Name) },
-						{ Book._1_John, this.GetString(Resource.String.Book62Name) },
-						{ Book._2_John, this.GetString(Resource.String.Book63Name) },
-						{ Book._3_John, this.GetString(Resource.String.Book64Name) },
-						{ Book.Jude, this.GetString(Resource.String.Book65Name) },
-						{ Book.Revelation, this.GetString(Resource.String.Book66Name) }
+						{ Book.GENESIS, this.GetString(Resource.String.genesis_name) },
+						{ Book.EXODUS, this.GetString(Resource.String.exodus_name) },
+						{ Book.LEVITICUS, this.GetString(Resource.String.leviticus_name) },
+						{ Book.NUMBERS, this.GetString(Resource.String.numbers_name) },
+						{ Book.DEUTERONOMY, this.GetString(Resource.String.deuteronomy_name) },
+						{ Book.JOSHUA, this.GetString(Resource.String.joshua_name) },
+						{ Book.JUDGES, this.GetString(Resource.String.judges_name) },
+						{ Book.RUTH, this.GetString(Resource.String.ruth_name) },
+						{ Book.I_SAMUEL, this.GetString(Resource.String.i_samuel_name) },
+						{ Book.II_SAMUEL, this.GetString(Resource.String.ii_samuel_name) },
+						{ Book.I_KINGS, this.GetString(Resource.String.i_kings_name) },
+						{ Book.II_KINGS, this.GetString(Resource.String.ii_kings_name) },
+						{ Book.I_CHRONICLES, this.GetString(Resource.String.i_chronicles_name) },
+						{ Book.II_CHRONICLES, this.GetString(Resource.String.ii_chronicles_name) },
+						{ Book.EZRA, this.GetString(Resource.String.ezra_name) },
+						{ Book.NEHEMIAH, this.GetString(Resource.String.nehemiah_name) },
+						{ Book.ESTHER, this.GetString(Resource.String.esther_name) },
+						{ Book.JOB, this.GetString(Resource.String.job_name) },
+						{ Book.PSALMS, this.GetString(Resource.String.psalms_name) },
+						{ Book.PROVERBS, this.GetString(Resource.String.proverbs_name) },
+						{ Book.ECCLESIASTES, this.GetString(Resource.String.ecclesiastes_name) },
+						{ Book.SONG_OF_SOLOMON, this.GetString(Resource.String.song_of_solomon_name) },
+						{ Book.ISAIAH, this.GetString(Resource.String.isaiah_name) },
+						{ Book.JEREMIAH, this.GetString(Resource.String.jeremiah_name) },
+						{ Book.LAMENTATIONS, this.GetString(Resource.String.lamentations_name) },
+						{ Book.EZEKIEL, this.GetString(Resource.String.ezekiel_name) },
+						{ Book.DANIEL, this.GetString(Resource.String.daniel_name) },
+						{ Book.HOSEA, this.GetString(Resource.String.hosea_name) },
+						{ Book.JOEL, this.GetString(Resource.String.joel_name) },
+						{ Book.AMOS, this.GetString(Resource.String.amos_name) },
+						{ Book.OBADIAH, this.GetString(Resource.String.obadiah_name) },
+						{ Book.JONAH, this.GetString(Resource.String.jonah_name) },
+						{ Book.MICAH, this.GetString(Resource.String.micah_name) },
+						{ Book.NAHUM, this.GetString(Resource.String.nahum_name) },
+						{ Book.HABAKKUK, this.GetString(Resource.String.habakkuk_name) },
+						{ Book.ZEPHANIAH, this.GetString(Resource.String.zephaniah_name) },
+						{ Book.HAGGAI, this.GetString(Resource.String.haggai_name) },
+						{ Book.ZECHARIAH, this.GetString(Resource.String.zechariah_name) },
+						{ Book.MALACHI, this.GetString(Resource.String.malachi_name) },
+						{ Book.MATTHEW, this.GetString(Resource.String.matthew_name) },
+						{ Book.MARK, this.GetString(Resource.String.mark_name) },
+						{ Book.LUKE, this.GetString(Resource.String.luke_name) },
+						{ Book.JOHN, this.GetString(Resource.String.john_name) },
+						{ Book.ACTS, this.GetString(Resource.String.acts_name) },
+						{ Book.ROMANS, this.GetString(Resource.String.romans_name) },
+						{ Book.I_CORINTHIANS, this.GetString(Resource.String.i_corinthians_name) },
+						{ Book.II_CORINTHIANS, this.GetString(Resource.String.ii_corinthians_name) },
+						{ Book.GALATIANS, this.GetString(Resource.String.galatians_name) },
+						{ Book.EPHESIANS, this.GetString(Resource.String.ephesians_name) },
+						{ Book.PHILIPPIANS, this.GetString(Resource.String.philippians_name) },
+						{ Book.COLOSSIANS, this.GetString(Resource.String.colossians_name) },
+						{ Book.I_THESSALONIANS, this.GetString(Resource.String.i_thessalonians_name) },
+						{ Book.II_THESSALONIANS, this.GetString(Resource.String.ii_thessalonians_name) },
+						{ Book.I_TIMOTHY, this.GetString(Resource.String.i_timothy_name) },
+						{ Book.II_TIMOTHY, this.GetString(Resource.String.ii_timothy_name) },
+						{ Book.TITUS, this.GetString(Resource.String.titus_name) },
+						{ Book.PHILEMON, this.GetString(Resource.String.philemon_name) },
+						{ Book.HEBREWS, this.GetString(Resource.String.hebrews_name) },
+						{ Book.JAMES, this.GetString(Resource.String.james_name) },
+						{ Book.I_PETER, this.GetString(Resource.String.i_peter_name) },
+						{ Book.II_PETER, this.GetString(Resource.String.ii_peter_name) },
+						{ Book.I_JOHN, this.GetString(Resource.String.i_john_name) },
+						{ Book.II_JOHN, this.GetString(Resource.String.ii_john_name) },
+						{ Book.III_JOHN, this.GetString(Resource.String.iii_john_name) },
+						{ Book.JUDE, this.GetString(Resource.String.jude_name) },
+						{ Book.REVELATION, this.GetString(Resource.String.revelation_name) }
 					};
 
 					// The base initialization runs before ReaderManager.Initialize, which must
@@ -121,22 +120,22 @@ namespace SylaVo.Application.Android.Reader
 
 			// OBTAIN CONTROLS
 			btnSelectPassage = FindViewById<Button>(Resource.Id.btnSelectPassage);
-			btnSelectPassage.Click += OnErrorShowingEvent<EventArgs>(BtnSelectPassage_Click);
+			btnSelectPassage.Click += OnErrorShowingEvent(BtnSelectPassage_Click);
 
 			btnLaunchApp = FindViewById<ImageButton>(Resource.Id.btnLaunchApp);
-			btnLaunchApp.Click += OnErrorShowingEvent<EventArgs>(BtnLaunchApp_Click);
+			btnLaunchApp.Click += OnErrorShowingEvent(BtnLaunchApp_Click);
 
 			prgPassageLoading = FindViewById<ProgressBar>(Resource.Id.prgPassageLoading);
 			lblPassageText = FindViewById<TextView>(Resource.Id.lblPassageText);
 
 			btnPrevChapter = FindViewById<Button>(Resource.Id.btnPrevChapter);
-			btnPrevChapter.Click += OnErrorShowingEvent<EventArgs>(BtnPrevChapter_Click);
+			btnPrevChapter.Click += OnErrorShowingEvent(BtnPrevChapter_Click);
 
 			btnSearch = FindViewById<ImageButton>(Resource.Id.btnSearch);
-			btnSearch.Click += OnErrorShowingEvent<EventArgs>(BtnSearch_Click);
+			btnSearch.Click += OnErrorShowingEvent(BtnSearch_Click);
 
 			btnNextChapter = FindViewById<Button>(Resource.Id.btnNextChapter);
-			btnNextChapter.Click += OnErrorShowingEvent<EventArgs>(BtnNextChapter_Click);
+			btnNextChapter.Click += OnErrorShowingEvent(BtnNextChapter_Click);
 
 			isLoadingPassages = false;
 			loadingProgress = 0;

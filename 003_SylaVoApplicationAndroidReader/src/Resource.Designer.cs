@@ -1,5 +1,7 @@
 #pragma warning disable 1591
 
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("SylaVo.Application.Android.Reader.Resource", IsApplication = true)]
+
 namespace SylaVo.Application.Android.Reader {
 	
 	
@@ -2028,6 +2030,240 @@ namespace SylaVo.Application.Android.Reader {
 			global::SylaVo.Application.Android.Resource.Styleable.ViewStubCompat_android_id = 0;
 			global::SylaVo.Application.Android.Resource.Styleable.ViewStubCompat_android_inflatedId = 2;
 			global::SylaVo.Application.Android.Resource.Styleable.ViewStubCompat_android_layout = 1;
+		}
+
+		// The app's resource ids: the library's keep the values UpdateIdValues gives them.
+		public partial class Drawable
+		{
+			public const int Download = 0x7f02005d;
+			public const int Error = 0x7f02005e;
+			public const int icon = 0x7f02005f;
+		}
+		public partial class Id
+		{
+			public const int action_delete_translation = 0x7f0700c7;
+			public const int action_select_translation = 0x7f0700c5;
+			public const int action_view_translation = 0x7f0700c6;
+			public const int btnAddPassage = 0x7f0700b2;
+			public const int btnLaunchApp = 0x7f070000;
+			public const int btnNextChapter = 0x7f07000a;
+			public const int btnPrevChapter = 0x7f07000b;
+			public const int btnSearch = 0x7f07000c;
+			public const int btnSelectPassage = 0x7f07000d;
+			public const int btnSubmitQuery = 0x7f07000e;
+			public const int chkSearchMode = 0x7f07000f;
+			public const int contextSelect = 0x7f070010;
+			public const int contextSelectAll = 0x7f070011;
+			public const int lblPassageText = 0x7f070012;
+			public const int lblString = 0x7f0700be;
+			public const int lstSearchResults = 0x7f070013;
+			public const int passage_fragment = 0x7f070053;
+			public const int PassageListContainer = 0x7f070098;
+			public const int prgPassageLoading = 0x7f070099;
+			public const int prgSearchResults = 0x7f07009a;
+			public const int recent_passage_container = 0x7f07009b;
+			public const int searchresult_context = 0x7f07009c;
+			public const int searchresult_title = 0x7f07009d;
+			public const int TranslationListContainer = 0x7f07009e;
+			public const int txtSearchQuery = 0x7f0700b3;
+			public const int view_translation_container = 0x7f0700b4;
+		}
+		public partial class Layout
+		{
+			public const int ItemSearchResult = 0x7f03002a;
+			public const int Main = 0x7f03003e;
+			public const int Passage = 0x7f03003a;
+			public const int PassageContainer = 0x7f03003b;
+			public const int RecentPassageContainer = 0x7f03003c;
+			public const int Reference = 0x7f03003d;
+			public const int Search = 0x7f03003f;
+			public const int SelectPassageLayout = 0x7f030043;
+			public const int SelectRecent = 0x7f030044;
+			public const int SpinnerItem = 0x7f030046;
+			public const int StringCollectionItem = 0x7f030047;
+			public const int TranslationContainer = 0x7f03004a;
+			public const int TranslationContainerLayout = 0x7f030045;
+			public const int ViewTranslation = 0x7f03004b;
+			public const int ViewTranslationContainer = 0x7f03004c;
+		}
+		public partial class Menu
+		{
+			public const int ContextMenuSearch = 0x7f0d0000;
+			public const int TranslationMenu = 0x7f0d0001;
+		}
+		public partial class String
+		{
+			public const int acts_name = 0x7f080054;
+			public const int add_passage = 0x7f080070;
+			public const int add_translation = 0x7f080072;
+			public const int addAlertNeg = 0x7f080082;
+			public const int addAlertPos = 0x7f080083;
+			public const int addTransTitle = 0x7f080084;
+			public const int amos_name = 0x7f080046;
+			public const int cancel = 0x7f080080;
+			public const int colossians_name = 0x7f08005b;
+			public const int daniel_name = 0x7f080043;
+			public const int delete = 0x7f080076;
+			public const int delFailedTransMsg = 0x7f080085;
+			public const int delOnlyTranslation = 0x7f080086;
+			public const int delTransMsg = 0x7f080087;
+			public const int delTransSuccessMsg = 0x7f080088;
+			public const int delTransTitle = 0x7f080089;
+			public const int deuteronomy_name = 0x7f08002d;
+			public const int DialogButtonOk = 0x7f08008a;
+			public const int ecclesiastes_name = 0x7f08003d;
+			public const int empty_error_message = 0x7f08007c;
+			public const int empty_fatal_error_message = 0x7f08007f;
+			public const int ephesians_name = 0x7f080059;
+			public const int error_message = 0x7f08007b;
+			public const int error_title = 0x7f08007a;
+			public const int esther_name = 0x7f080039;
+			public const int exodus_name = 0x7f08002a;
+			public const int ezekiel_name = 0x7f080042;
+			public const int ezra_name = 0x7f080037;
+			public const int fatal_error_message = 0x7f08007e;
+			public const int fatal_error_title = 0x7f08007d;
+			public const int galatians_name = 0x7f080058;
+			public const int genesis_name = 0x7f080029;
+			public const int habakkuk_name = 0x7f08004b;
+			public const int haggai_name = 0x7f08004d;
+			public const int hebrews_name = 0x7f080062;
+			public const int hosea_name = 0x7f080044;
+			public const int i_chronicles_name = 0x7f080035;
+			public const int i_corinthians_name = 0x7f080056;
+			public const int i_john_name = 0x7f080066;
+			public const int i_kings_name = 0x7f080033;
+			public const int i_peter_name = 0x7f080064;
+			public const int i_samuel_name = 0x7f080031;
+			public const int i_thessalonians_name = 0x7f08005c;
+			public const int i_timothy_name = 0x7f08005e;
+			public const int ii_chronicles_name = 0x7f080036;
+			public const int ii_corinthians_name = 0x7f080057;
+			public const int ii_john_name = 0x7f080067;
+			public const int ii_kings_name = 0x7f080034;
+			public const int ii_peter_name = 0x7f080065;
+			public const int ii_samuel_name = 0x7f080032;
+			public const int ii_thessalonians_name = 0x7f08005d;
+			public const int ii_timothy_name = 0x7f08005f;
+			public const int iii_john_name = 0x7f080068;
+			public const int info = 0x7f080078;
+			public const int isaiah_name = 0x7f08003f;
+			public const int james_name = 0x7f080063;
+			public const int jeremiah_name = 0x7f080040;
+			public const int job_name = 0x7f08003a;
+			public const int joel_name = 0x7f080045;
+			public const int john_name = 0x7f080053;
+			public const int jonah_name = 0x7f080048;
+			public const int joshua_name = 0x7f08002e;
+			public const int jude_name = 0x7f080069;
+			public const int judges_name = 0x7f08002f;
+			public const int lamentations_name = 0x7f080041;
+			public const int leviticus_name = 0x7f08002b;
+			public const int luke_name = 0x7f080052;
+			public const int malachi_name = 0x7f08004f;
+			public const int mark_name = 0x7f080051;
+			public const int matthew_name = 0x7f080050;
+			public const int micah_name = 0x7f080049;
+			public const int nahum_name = 0x7f08004a;
+			public const int name = 0x7f080077;
+			public const int nehemiah_name = 0x7f080038;
+			public const int NextChapterLabel = 0x7f08008b;
+			public const int notifLabel = 0x7f08008c;
+			public const int notifTextError = 0x7f08008d;
+			public const int notifTextFinish = 0x7f08008e;
+			public const int notifTitle = 0x7f08008f;
+			public const int numbers_name = 0x7f08002c;
+			public const int obadiah_name = 0x7f080047;
+			public const int ok = 0x7f080081;
+			public const int osis_url = 0x7f080079;
+			public const int philemon_name = 0x7f080061;
+			public const int philippians_name = 0x7f08005a;
+			public const int PrevChapterLabel = 0x7f080090;
+			public const int prompt_for_reader = 0x7f08006c;
+			public const int prompt_for_updated_reader = 0x7f08006d;
+			public const int proverbs_name = 0x7f08003c;
+			public const int psalms_name = 0x7f08003b;
+			public const int QuickNavRecentJumpLabel = 0x7f080091;
+			public const int reader_url = 0x7f08006e;
+			public const int revelation_name = 0x7f08006a;
+			public const int romans_name = 0x7f080055;
+			public const int ruth_name = 0x7f080030;
+			public const int SearchAdvancedLabel = 0x7f080092;
+			public const int SearchNoResultsDialogMessage = 0x7f080093;
+			public const int SearchNoResultsDialogTitle = 0x7f080094;
+			public const int SearchResultSelectedSingular = 0x7f080095;
+			public const int SearchTitle = 0x7f080096;
+			public const int select = 0x7f080074;
+			public const int select_passage = 0x7f08006f;
+			public const int SelectAllLabel = 0x7f080097;
+			public const int selectPassageActLabel = 0x7f080098;
+			public const int selectTransActLabel = 0x7f080099;
+			public const int song_of_solomon_name = 0x7f08003e;
+			public const int titus_name = 0x7f080060;
+			public const int translation = 0x7f080071;
+			public const int view = 0x7f080075;
+			public const int ViewTranslationTitle = 0x7f08009a;
+			public const int zechariah_name = 0x7f08004e;
+			public const int zephaniah_name = 0x7f08004c;
+		}
+		public partial class Styleable
+		{
+			public static int[] ActionMenuView = new int[0];
+			public static int[] ActionBar;
+			public static int[] ActionBarLayout;
+			public static int[] ActionMenuItemView;
+			public static int[] ActionMode;
+			public static int[] ActivityChooserView;
+			public static int[] AlertDialog;
+			public static int[] AppBarLayout;
+			public static int[] AppBarLayoutStates;
+			public static int[] AppBarLayout_Layout;
+			public static int[] AppCompatImageView;
+			public static int[] AppCompatSeekBar;
+			public static int[] AppCompatTextHelper;
+			public static int[] AppCompatTextView;
+			public static int[] AppCompatTheme;
+			public static int[] BottomNavigationView;
+			public static int[] BottomSheetBehavior_Layout;
+			public static int[] ButtonBarLayout;
+			public static int[] CollapsingToolbarLayout;
+			public static int[] CollapsingToolbarLayout_Layout;
+			public static int[] ColorStateListItem;
+			public static int[] CompoundButton;
+			public static int[] CoordinatorLayout;
+			public static int[] CoordinatorLayout_Layout;
+			public static int[] DesignTheme;
+			public static int[] DrawerArrowToggle;
+			public static int[] FloatingActionButton;
+			public static int[] FloatingActionButton_Behavior_Layout;
+			public static int[] FontFamily;
+			public static int[] FontFamilyFont;
+			public static int[] ForegroundLinearLayout;
+			public static int[] LinearLayoutCompat;
+			public static int[] LinearLayoutCompat_Layout;
+			public static int[] ListPopupWindow;
+			public static int[] MenuGroup;
+			public static int[] MenuItem;
+			public static int[] MenuView;
+			public static int[] NavigationView;
+			public static int[] PopupWindow;
+			public static int[] PopupWindowBackgroundState;
+			public static int[] RecycleListView;
+			public static int[] RecyclerView;
+			public static int[] ScrimInsetsFrameLayout;
+			public static int[] ScrollingViewBehavior_Layout;
+			public static int[] SearchView;
+			public static int[] SnackbarLayout;
+			public static int[] Spinner;
+			public static int[] SwitchCompat;
+			public static int[] TabItem;
+			public static int[] TabLayout;
+			public static int[] TextAppearance;
+			public static int[] TextInputLayout;
+			public static int[] Toolbar;
+			public static int[] View;
+			public static int[] ViewBackgroundHelper;
+			public static int[] ViewStubCompat;
 		}
 	}
 }

@@ -116,7 +116,7 @@ namespace SylaVo.Application.Android.Reader
 
 		private void Frag_ClickDeleteTranslation(object sender, TranslationSelectedEventArgs e)
 		{
-			ShowDeleteConfirm(Resource.String.delTransTitle, Resource.String.delTransMsg, Resource.String.delFailedTransMsg, (senderAlert, args) => {
+			ShowDeleteConfirm(Resource.String.delTransTitle, Resource.String.delTransMsg, Resource.String.delete, (senderAlert, args) => {
 				// This counts stored translations again instead of the cached list, so removing
 				// the last one is always refused.
 				if (ReaderManager.AppManager.GetTranslations().Count == 1)
@@ -128,7 +128,7 @@ namespace SylaVo.Application.Android.Reader
 				// Recreate rebuilds the activity so the cached translations list and the row
 				// indexes match the store again.
 				Recreate();
-			});
+			}, Resource.String.cancel, (senderAlert, args) => { });
 		}
 
 		private async Task AddTranslationAsync(string osisUrl)

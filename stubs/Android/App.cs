@@ -20,6 +20,8 @@ namespace Android.App
         public static string PackageName { get; private set; }
         public static string AssetsDir => Path.Combine(AppContext.BaseDirectory, "Assets");
         public static Type ResourceClass { get; private set; }
+        public static Type MainLauncher => AppAssemblies.SelectMany(a => a.GetTypes())
+            .FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
         internal static readonly List<Assembly> AppAssemblies = new List<Assembly>();
 
 
@@ -63,13 +65,4 @@ namespace Android.App
         }
     }
 
-    public partial class Activity : Context
-    {
-        // Runs at once on the main thread; from another thread it waits its turn in the main queue.
-        public void RunOnUiThread(Action action)
-        {
-            if (Looper.IsMainThread) action();
-            else Looper.Post(action);
-        }
-    }
 }

@@ -21,6 +21,21 @@ namespace Android.Content
 
         public string PackageName => Application.PackageName;
 
+        public string GetString(int resId) { return Resources.GetString(resId); }
+
+        public PM.PackageManager PackageManager => new PM.PackageManager();
+
+        public Java.Lang.Object GetSystemService(string name)
+        {
+            switch (name)
+            {
+                case NotificationService: return NotificationManager.Instance;
+                case ActivityService: return ActivityManager.Instance;
+                case InputMethodService: return Views.InputMethods.InputMethodManager.Instance;
+                default: return null;
+            }
+        }
+
         public Java.IO.File GetDatabasePath(string name)
         {
             return new Java.IO.File(Path.Combine(Application.DataDir, "databases", name));
@@ -180,6 +195,61 @@ namespace Android.Content
         public Java.Lang.Object LoadInBackground()
         {
             return (Java.Lang.Object)context.ContentResolver.Query(uri, projection, selection, selectionArgs, sortOrder);
+        }
+    }
+}
+
+namespace Android.Content
+{
+    [Flags]
+    public enum ActivityFlags { NewTask = 0x10000000 }
+
+    public class Intent : Java.Lang.Object
+    {
+        public const string ActionMain = "android.intent.action.MAIN";
+        public const string ActionView = "android.intent.action.VIEW";
+        readonly Dictionary<string, object> extras = new Dictionary<string, object>();
+
+        public Intent() { }
+        public Intent(Context packageContext, Type type) { Component = type; }
+        public Intent(string action, Net.Uri uri) { Action = action; Data = uri; }
+
+        public Type Component { get; set; }
+        public string Action { get; }
+        public Net.Uri Data { get; }
+        public ActivityFlags Flags { get; private set; }
+
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent PutExtra(string name, int value) { extras[name] = value; return this; }
+        public int GetIntExtra(string name, int defaultValue) { return extras.TryGetValue(name, out var value) ? (int)value : defaultValue; }
+
+        public override string ToString() { return $"Intent {{ act={Action} dat={Data} cmp={Component?.FullName} }}"; }
+    }
+
+    public interface IDialogInterface { void Dismiss(); }
+
+    public interface IDialogInterfaceOnDismissListener { void OnDismiss(IDialogInterface dialog); }
+
+    public class DialogClickEventArgs : EventArgs
+    {
+        public DialogClickEventArgs(int which) { Which = which; }
+        public int Which { get; }
+    }
+}
+
+namespace Android.Content.PM
+{
+    [Flags]
+    public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
+
+    // Only the app's own package is installed, so only it has a launch intent.
+    public class PackageManager : Java.Lang.Object
+    {
+        public Intent GetLaunchIntentForPackage(string packageName)
+        {
+            if (packageName != Application.PackageName) return null;
+            var main = Application.MainLauncher;
+            return main == null ? null : new Intent(Application.Instance, main);
         }
     }
 }

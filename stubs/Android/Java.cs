@@ -8,7 +8,9 @@ namespace Java.Lang
         public void Dispose() { }
     }
 
-    public class String : Object
+    public interface ICharSequence { }
+
+    public class String : Object, ICharSequence
     {
         readonly string value;
         public String(string value) { this.value = value; }
