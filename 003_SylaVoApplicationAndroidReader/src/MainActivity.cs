@@ -231,7 +231,6 @@ namespace SylaVo.Application.Android.Reader
 					{
 						action();
 
-						var passTxts = ReaderManager.AppManager.Passages;
 						// The flag is set only after action() has changed the selection, so the
 						// loading bar shows the new passage title rather than the old one.
 						isLoadingPassages = true;

@@ -295,10 +295,10 @@ namespace SylaVo.BusinessLogic.Reader
 
 		public bool CanNavPrev()
 		{
-			// A partial chapter can always expand to its whole chapter; otherwise the previous
-			// chapter id must exist.
-			var passage = SelectedPassages.First();
-			return passage.IsPartialChapter || MiroviaRepository.AppSystemRepo.GetChapter(passage.Begin.Chapter.Id - 1) != null;
+			// Without a pick there is nowhere to go. A partial chapter can always expand to its
+			// whole chapter; otherwise the previous chapter id must exist.
+			var passage = SelectedPassages.FirstOrDefault();
+			return passage != null && (passage.IsPartialChapter || MiroviaRepository.AppSystemRepo.GetChapter(passage.Begin.Chapter.Id - 1) != null);
 		}
 
 		public void NavPrev()
@@ -319,10 +319,10 @@ namespace SylaVo.BusinessLogic.Reader
 
 		public bool CanNavNext()
 		{
-			// A partial chapter can always expand to its whole chapter; otherwise the next chapter
-			// id must exist.
-			var passage = SelectedPassages.Last();
-			return passage.IsPartialChapter || MiroviaRepository.AppSystemRepo.GetChapter(passage.End.Chapter.Id + 1) != null;
+			// Without a pick there is nowhere to go. A partial chapter can always expand to its
+			// whole chapter; otherwise the next chapter id must exist.
+			var passage = SelectedPassages.LastOrDefault();
+			return passage != null && (passage.IsPartialChapter || MiroviaRepository.AppSystemRepo.GetChapter(passage.End.Chapter.Id + 1) != null);
 		}
 
 		public void NavNext()

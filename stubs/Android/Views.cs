@@ -171,7 +171,7 @@ namespace Android.Views
 
     public class ActionMode : Java.Lang.Object
     {
-        internal readonly Menu Menu = new Menu();
+        public readonly Menu Menu = new Menu();
         internal ICallback Callback;
         internal Widget.AbsListView List;
 

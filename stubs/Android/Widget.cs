@@ -223,7 +223,7 @@ namespace Android.Widget
         public ChoiceMode ChoiceMode { get; set; }
         public Util.SparseBooleanArray CheckedItemPositions { get; } = new Util.SparseBooleanArray();
         public int CheckedItemCount => Enumerable.Range(0, CheckedItemPositions.Size()).Count(CheckedItemPositions.ValueAt);
-        internal ActionMode ActionMode;
+        public ActionMode ActionMode { get; internal set; }
 
         public void SetMultiChoiceModeListener(IMultiChoiceModeListener listener) { multiChoiceModeListener = listener; }
 
