@@ -49,10 +49,10 @@ namespace SylaVo.Tests
         public void FirstOpenCopiesTheAssetAndAddsTheAppTables()
         {
             var path = app.Context.GetDatabasePath("MiroviaData.sqlite3").Path;
-            repo.AddApp("Other", "com.example.other");
+            repo.AddApp("Stored", "com.example.stored");
             Assert.Equal(3, Scalar(path, "PRAGMA user_version"));
             Assert.Equal(31102, Scalar(path, "SELECT count(*) FROM verse"));
-            Assert.Contains(repo.GetApps(), a => a.Package == "com.example.other");
+            Assert.Contains(repo.GetApps(), a => a.Package == "com.example.stored");
         }
 
         [Fact]
@@ -126,13 +126,13 @@ namespace SylaVo.Tests
         public void APassagePickedTwiceKeepsOneRowAndRecentPicksAreAtMostTen()
         {
             var app = repo.AddApp("Picker", "com.example.picker");
-            var first = repo.AddPassagePick(1, "1-1", app);
-            Assert.Equal(first.Id, repo.AddPassagePick(1, "1-1", app).Id);
-            for (int n = 2; n <= 12; n++) repo.AddPassagePick(n, n + "-" + n, app);
+            var first = repo.AddPassagePick(1, "p1", app);
+            Assert.Equal(first.Id, repo.AddPassagePick(1, "p1", app).Id);
+            for (int n = 2; n <= 12; n++) repo.AddPassagePick(n, "p" + n, app);
             var recent = repo.GetRecentPassagePicks(app);
             Assert.Equal(10, recent.Count);
             Assert.Equal(10, recent.Select(p => p.Id).Distinct().Count());
-            Assert.Single(repo.GetPassagePicks(), p => p.PassageId == "1-1");
+            Assert.Single(repo.GetPassagePicks(), p => p.PassageId == "p1");
         }
 
         [Fact]

@@ -224,14 +224,20 @@ namespace Android.App
         public string Name { get; }
     }
 
+    // The system shows notifications apart from the app, so the device hears of each at once.
     public class NotificationManager : Java.Lang.Object
     {
         internal static readonly NotificationManager Instance = new NotificationManager();
         public static readonly SortedDictionary<int, Notification> Posted = new SortedDictionary<int, Notification>();
+        public static event Action<int, Notification> Notified;
 
         public void CreateNotificationChannel(NotificationChannel channel) { }
 
-        public void Notify(int id, Notification notification) { lock (Posted) Posted[id] = notification; }
+        public void Notify(int id, Notification notification)
+        {
+            lock (Posted) Posted[id] = notification;
+            Notified?.Invoke(id, notification);
+        }
     }
 
     public class ActivityManager : Java.Lang.Object

@@ -114,7 +114,8 @@ namespace Android.Database.Sqlite
 
         internal SQLiteDatabase(string path)
         {
-            connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());
+            // Foreign keys are not enforced unless asked for, as on Android.
+            connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false, ForeignKeys = false }.ToString());
             connection.Open();
             // Android opens app databases in WAL mode with NORMAL sync.
             Execute("PRAGMA journal_mode = WAL", null, c => c.ExecuteNonQuery());

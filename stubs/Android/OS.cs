@@ -38,10 +38,12 @@ namespace Android.OS
             return true;
         }
 
-        // Runs what is queued, and what that queues, until the queue stays empty for the given time.
-        public static void RunPending(int quietMilliseconds = 0)
+        // Runs what is queued, and what that queues, until the queue stays empty for the given time
+        // (or, when it never does, until the longest time given).
+        public static void RunPending(int quietMilliseconds = 0, int longestMilliseconds = int.MaxValue)
         {
-            while (queue.TryTake(out var action, quietMilliseconds)) action();
+            var clock = Stopwatch.StartNew();
+            while (clock.ElapsedMilliseconds < longestMilliseconds && queue.TryTake(out var action, quietMilliseconds)) action();
         }
 
         class MainThreadContext : SynchronizationContext

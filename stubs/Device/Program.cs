@@ -31,13 +31,15 @@ namespace Device
                 if (args[i] == "--data") dataDir = args[i + 1];
 
             Application.Start(dataDir);
+            // The system's notification shade shows each notification as it is posted.
+            NotificationManager.Notified += (id, note) => Console.WriteLine($"  [notification {id}] {Notice(note)}");
             Looper.Post(() => Activity.Launch(new Intent(Application.Instance, Application.MainLauncher)));
             new Thread(ReadCommands) { IsBackground = true }.Start();
 
             string shown = null;
             while (!quit && !Activity.TaskEnded)
             {
-                Looper.RunPending(150);
+                Looper.RunPending(150, 1000);
                 var screen = Screen();
                 if (screen != shown) Console.Write(screen);
                 shown = screen;
@@ -57,7 +59,7 @@ namespace Device
                 {
                     Console.WriteLine("> " + command);
                     try { Run(command); }
-                    catch (Exception exception) when (exception is ArgumentException || exception is FormatException || exception is InvalidOperationException)
+                    catch (Exception exception) when (exception is ArgumentException || exception is FormatException || exception is InvalidCastException || exception is InvalidOperationException)
                     {
                         Console.WriteLine("! " + exception.Message);
                     }
@@ -79,7 +81,7 @@ namespace Device
 
         static bool IsShownWidget(View view)
         {
-            return !(view is ViewGroup) || view is AdapterView;
+            return view.GetType() != typeof(View) && (!(view is ViewGroup) || view is AdapterView);
         }
 
         static View ViewNumber(string number)
@@ -189,16 +191,18 @@ namespace Device
             if (modal != null) text.AppendLine($"  [action mode] {modal.ActionMode.Title}: " + string.Join(" | ", modal.ActionMode.Menu.Items.Select(i => i.Title)));
             lock (NotificationManager.Posted)
                 foreach (var posted in NotificationManager.Posted)
-                {
-                    var note = posted.Value;
-                    var progress = note.ProgressMax > 0 ? $" ({note.Progress}/{note.ProgressMax})" : "";
-                    text.AppendLine($"  [notification {posted.Key}] {note.Title}: {note.Text}{progress}{(note.Ongoing ? " ongoing" : "")}");
-                }
+                    text.AppendLine($"  [notification {posted.Key}] {Notice(posted.Value)}");
             lock (Toast.Shown)
             {
                 foreach (var toast in Toast.Shown) text.AppendLine("  [toast] " + toast);
             }
             return text.ToString();
+        }
+
+        static string Notice(Notification note)
+        {
+            var progress = note.ProgressMax > 0 ? $" ({note.Progress}/{note.ProgressMax})" : "";
+            return $"{note.Title}: {note.Text}{progress}{(note.Ongoing ? " ongoing" : "")}";
         }
 
         static string Describe(View view)
