@@ -135,10 +135,34 @@ namespace SylaVo.Tests
             Assert.Single(repo.GetPassagePicks(), p => p.PassageId == "p1");
         }
 
+        // Job 11: another app calls the exported provider through its ContentResolver.
         [Fact]
-        public void TheProviderRefusesUnsupportedCallsAndNamesItsTypes()
+        public void TheProviderAnswersOtherAppsAndRefusesUnsupportedCalls()
         {
             var resolver = app.Context.ContentResolver;
+            var translation = repo.AddTranslation("Provided", "PRV", "i", new Uri("http://127.0.0.1/provided"));
+            var translations = MiroviaSqlCpDatabase.TranslationConstants.ContentUri;
+            var one = Android.Net.Uri.WithAppendedPath(translations, translation.Id.ToString());
+            var all = resolver.Query(translations, new[] { "_id", "name" }, "abbrev = ?", new[] { "PRV" }, null);
+            Assert.True(all.MoveToFirst());
+            Assert.Equal(translation.Id, all.GetInt(all.GetColumnIndex("_id")));
+            var picked = new ContentValues();
+            picked.Put("pick_time", 4102444800L);
+            Assert.Equal(1, resolver.Update(one, picked, null, null));
+            var read = resolver.Query(one, null, null, null, null);
+            Assert.True(read.MoveToFirst());
+            Assert.Equal(4102444800L, read.GetLong(read.GetColumnIndex("pick_time")));
+            Assert.Equal("Provided", read.GetString(read.GetColumnIndex("name")));
+
+            var appValues = new ContentValues();
+            appValues.Put("name", "Caller");
+            appValues.Put("package", "com.example.caller");
+            var inserted = resolver.Insert(MiroviaSqlCpDatabase.AppConstants.ContentUri, appValues);
+            Assert.Equal("Caller", repo.GetApp(int.Parse(inserted.LastPathSegment)).Name);
+            Assert.Equal(1, resolver.Delete(inserted, null, null));
+            Assert.Null(repo.GetApp("Caller"));
+            repo.RemoveTranslation(translation.Id);
+
             var values = new ContentValues();
             values.Put("number", 1);
             Assert.Throws<InvalidOperationException>(() => resolver.Update(MiroviaSqlCpDatabase.VerseConstants.ContentUri, values, null, null));
@@ -146,7 +170,7 @@ namespace SylaVo.Tests
             Assert.Throws<InvalidOperationException>(() => resolver.Delete(MiroviaSqlCpDatabase.ChapterConstants.ContentUri, null, null));
             Assert.Equal("vnd.android.cursor.item/vnd.com.sylavo.reader.verse",
                 resolver.GetType(Android.Net.Uri.WithAppendedPath(MiroviaSqlCpDatabase.VerseConstants.ContentUri, "7")));
-            Assert.Equal("vnd.android.cursor.dir/vnd.com.sylavo.reader.translation", resolver.GetType(MiroviaSqlCpDatabase.TranslationConstants.ContentUri));
+            Assert.Equal("vnd.android.cursor.dir/vnd.com.sylavo.reader.translation", resolver.GetType(translations));
             var unknown = Android.Net.Uri.Parse("content://" + MiroviaSqlCpDatabase.Authority + "/xref");
             Assert.Throws<ArgumentException>(() => resolver.Query(unknown, null, null, null, null));
             Assert.Throws<ArgumentException>(() => resolver.GetType(unknown));
