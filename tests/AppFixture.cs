@@ -25,10 +25,16 @@ namespace SylaVo.Tests
         public readonly List<string> ImportNotifications = new List<string>();
         bool imported;
 
+        // What the first start showed and stored, before any test used the app.
+        public readonly string StartPassageText;
+        public readonly string StartAppPackage;
+
         public AppFixture()
         {
             global::Android.App.Application.Start(DataDir);
             Launch();
+            StartPassageText = View<TextView>(R.Id.lblPassageText).Text;
+            StartAppPackage = Repo.GetApp(SylaVo.BusinessLogic.Reader.ReaderManager.ReaderAppName)?.Package;
         }
 
         public void Launch()

@@ -22,8 +22,8 @@ namespace SylaVo.Tests
         public void FirstStartCopiesTheDatabaseRegistersTheAppAndShowsTheMainScreen()
         {
             Assert.True(File.Exists(Path.Combine(app.DataDir, "databases", "MiroviaData.sqlite3")));
-            Assert.Equal("com.sylavo.reader", global::Android.App.Application.PackageName);
-            Assert.NotNull(ReaderManager.AppManager);
+            Assert.Equal("com.sylavo.reader", app.StartAppPackage);
+            Assert.Equal("", app.StartPassageText);
             var main = Assert.IsType<MainActivity>(Activity.BackStack.First());
             Assert.NotNull(main.FindViewById<Button>(Resource.Id.btnSelectPassage));
             Assert.NotNull(main.FindViewById<ImageButton>(Resource.Id.btnSearch));

@@ -107,6 +107,8 @@ namespace SylaVo.Application.Android.Reader
 					// come last, so AppManager becomes non-null only after both calls succeed.
 					Initialize(this);
 					ReaderManager.Initialize(PackageName, books);
+					// The first start registers the app record, so other apps can find the Reader.
+					_ = ReaderManager.AppManager.RunningApp;
 				}
 			}
 			catch (Exception ex)
@@ -221,7 +223,8 @@ namespace SylaVo.Application.Android.Reader
 			{
 				// A fresh source replaces the one from any earlier navigation, and its token is
 				// captured locally. OnStop, or a later call here, may swap or null the shared
-				// field while this work is still running.
+				// field while this work is still running, or before it starts: the token is
+				// checked inside the work, so a cancelled load ends quietly either way.
 				ReaderManager.AppManager.PassageCts = new CancellationTokenSource();
 				CancellationToken token = ReaderManager.AppManager.PassageCts.Token;
 
@@ -267,7 +270,7 @@ namespace SylaVo.Application.Android.Reader
 							ShowError(ex, false);
 						});
 					}
-				}, token).ConfigureAwait(false);
+				}).ConfigureAwait(false);
 			}
 		}
 
