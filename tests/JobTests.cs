@@ -166,15 +166,15 @@ namespace SylaVo.Tests
         {
             Pick(new Passage(false));
             app.Tap(app.View<Button>(R.Id.btnSelectPassage));
-            app.Nth<Spinner>(5).SetSelection(1); app.Settle();                // Genesis 1:1-2
+            app.Nth<Spinner>(5).SetSelection(1, false); app.Settle();                // Genesis 1:1-2
             app.Tap(app.Nth<Android.Support.Design.Widget.FloatingActionButton>(0));
-            app.Nth<Spinner>(6).SetSelection(42); app.Settle();               // John ...
-            app.Nth<Spinner>(7).SetSelection(2); app.Settle();                // ... 3 ...
-            app.Nth<Spinner>(8).SetSelection(15); app.Settle();               // ... 16, the end moved along
+            app.Nth<Spinner>(6).SetSelection(42, false); app.Settle();               // John ...
+            app.Nth<Spinner>(7).SetSelection(2, false); app.Settle();                // ... 3 ...
+            app.Nth<Spinner>(8).SetSelection(15, false); app.Settle();               // ... 16, the end moved along
             Assert.Equal("16", Item(app.Nth<Spinner>(11), app.Nth<Spinner>(11).SelectedItemPosition));
             app.Tap(app.Nth<Android.Support.Design.Widget.FloatingActionButton>(0));
-            app.Nth<Spinner>(14).SetSelection(1); app.Settle();               // Genesis 1:2 ...
-            app.Nth<Spinner>(17).SetSelection(2); app.Settle();               // ... to 1:3
+            app.Nth<Spinner>(14).SetSelection(1, false); app.Settle();               // Genesis 1:2 ...
+            app.Nth<Spinner>(17).SetSelection(2, false); app.Settle();               // ... to 1:3
             app.Tap(app.Nth<Android.Support.Design.Widget.FloatingActionButton>(0));
             Assert.Equal(24, app.Current.ContentView.Tree().OfType<Spinner>().Count());
             app.Tap(app.Nth<ImageButton>(4));                                  // the fourth passage's remove
@@ -185,7 +185,7 @@ namespace SylaVo.Tests
             Assert.Equal("1 text of Gen.1.1 2 text of Gen.1.2 3 And God said, Let there be light \n16 text of John.3.16 ", PassageText);
 
             app.Tap(app.View<Button>(R.Id.btnSelectPassage));
-            app.Nth<Spinner>(0).SetSelection(5); app.Settle();
+            app.Nth<Spinner>(0).SetSelection(5, false); app.Settle();
             app.Tap(app.Nth<Button>(1));                                       // Cancel
             app.Home();
             Assert.Equal("Genesis 1:1-3; John 3:16 (TB)", PickText);

@@ -119,8 +119,6 @@ namespace Android.App
             resultData = data;
         }
 
-        public void SetResult(Result resultCode) { SetResult(resultCode, null); }
-
         public void Finish()
         {
             IsFinishing = true;

@@ -206,7 +206,6 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object
     {
-        public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 

@@ -13,7 +13,6 @@ namespace Android.Database
 {
     public interface ICursor : IDisposable
     {
-        int Count { get; }
         bool MoveToFirst();
         bool MoveToNext();
         int GetColumnIndex(string columnName);
@@ -38,7 +37,6 @@ namespace Android.Database
             this.rows = rows;
         }
 
-        public int Count => rows.Count;
         public bool MoveToFirst() { position = 0; return rows.Count > 0; }
         public bool MoveToNext() { position++; return position < rows.Count; }
         public int GetColumnIndex(string columnName) { return Array.FindIndex(columns, c => string.Equals(c, columnName, StringComparison.OrdinalIgnoreCase)); }

@@ -196,8 +196,6 @@ namespace Android.Widget
             PostSelectionCheck();
         }
 
-        public void SetSelection(int position) { SetSelection(position, false); }
-
         void PostSelectionCheck()
         {
             if (checkPosted) return;

@@ -40,6 +40,11 @@ namespace Device
             while (!quit && !Activity.TaskEnded)
             {
                 Looper.RunPending(150, 1000);
+                lock (Toast.Shown)
+                {
+                    foreach (var toast in Toast.Shown) Console.WriteLine("  [toast] " + toast);
+                    Toast.Shown.Clear();
+                }
                 var screen = Screen();
                 if (screen != shown) Console.Write(screen);
                 shown = screen;
@@ -192,10 +197,6 @@ namespace Device
             lock (NotificationManager.Posted)
                 foreach (var posted in NotificationManager.Posted)
                     text.AppendLine($"  [notification {posted.Key}] {Notice(posted.Value)}");
-            lock (Toast.Shown)
-            {
-                foreach (var toast in Toast.Shown) text.AppendLine("  [toast] " + toast);
-            }
             return text.ToString();
         }
 
