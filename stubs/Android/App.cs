@@ -24,7 +24,6 @@ namespace Android.App
             .FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
         internal static readonly List<Assembly> AppAssemblies = new List<Assembly>();
 
-
         // Boots the app as Android does: the manifest's package, the app's resource designer,
         // then each [ContentProvider] created and OnCreate'd. The calling thread becomes the main thread.
         public static void Start(string dataDir)
