@@ -46,7 +46,7 @@ namespace SylaVo.Tests
 
         public Activity Current => Activity.Current;
 
-        public Context Context => Current ?? Activity.BackStack.FirstOrDefault();
+        public Context Context => Current;
 
         public MiroviaRepository Repo
         {
@@ -75,7 +75,7 @@ namespace SylaVo.Tests
         public void Home()
         {
             Settle();
-            while (Current.Shown.Any()) { Current.Shown.Clear(); }
+            Current.Shown.Clear();
             while (!(Current is MainActivity)) { Current.Finish(); Settle(); }
             Until(() => View<ProgressBar>(R.Id.prgPassageLoading).Visibility != ViewStates.Visible);
         }

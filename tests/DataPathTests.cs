@@ -33,17 +33,15 @@ namespace SylaVo.Tests
             return Convert.ToInt64(command.ExecuteScalar());
         }
 
-        TranslationEntityFixture AddTranslation(string name, params string[] genesis1Texts)
+        int AddTranslation(string name, params string[] genesis1Texts)
         {
             var translation = repo.AddTranslation(name, name.ToUpperInvariant(), "info", new Uri("http://127.0.0.1/" + name));
             repo.AddBook(translation, Book.GENESIS, "Genesis");
             var chapter = repo.GetBookChapter(Book.GENESIS, 1);
             for (int n = 0; n < genesis1Texts.Length; n++)
                 repo.AddText(translation, repo.GetChapterVerse(chapter, n + 1).Id, genesis1Texts[n]);
-            return new TranslationEntityFixture { Id = translation.Id };
+            return translation.Id;
         }
-
-        class TranslationEntityFixture { public int Id; }
 
         [Fact]
         public void FirstOpenCopiesTheAssetAndAddsTheAppTables()
@@ -76,19 +74,19 @@ namespace SylaVo.Tests
         {
             var first = AddTranslation("First", "a", "b");
             var second = AddTranslation("Second", "c");
-            repo.GetTranslation(second.Id);
-            Assert.Equal(second.Id, repo.GetLastTranslation().Id);
+            repo.GetTranslation(second);
+            Assert.Equal(second, repo.GetLastTranslation().Id);
             Assert.Throws<InvalidOperationException>(() => repo.AddTranslation("First", "X1", "i", new Uri("http://127.0.0.1/x1")));
             Assert.Throws<InvalidOperationException>(() => repo.AddTranslation("X2", "FIRST", "i", new Uri("http://127.0.0.1/x2")));
             Assert.Throws<InvalidOperationException>(() => repo.AddTranslation("X3", "X3", "i", new Uri("http://127.0.0.1/First")));
 
-            repo.RemoveTranslation(first.Id);
-            Assert.Null(repo.GetTranslation(first.Id));
+            repo.RemoveTranslation(first);
+            Assert.Null(repo.GetTranslation(first));
             Assert.DoesNotContain(repo.GetTexts(null, null, null), t => t.Text == "a" || t.Text == "b");
-            var kept = repo.GetTranslation(second.Id);
+            var kept = repo.GetTranslation(second);
             Assert.Equal("Genesis", kept.GetBook(Book.GENESIS).Name);
             Assert.Equal("c", repo.GetTexts(kept, repo.GetVerse(1), repo.GetVerse(1)).Single().Text);
-            repo.RemoveTranslation(second.Id);
+            repo.RemoveTranslation(second);
         }
 
         [Fact]
@@ -114,12 +112,12 @@ namespace SylaVo.Tests
         public void TextSearchFindsTheVersesOfTheQuery(string query, bool advanced, string verses)
         {
             var translation = AddTranslation("Search" + Math.Abs(query.GetHashCode()), "darkness upon the deep", "let there be light", "moved upon the waters");
-            var entity = repo.GetTranslation(translation.Id);
+            var entity = repo.GetTranslation(translation);
             var term = new QueryParser(new TextQueryLexer(query, advanced)).Parse();
             var hits = repo.GetTexts(entity, repo.GetVerse(1), repo.GetVerse(3), term);
             Assert.Equal(verses, string.Join(",", hits.Select(t => t.Verse.Number)));
             Assert.Empty(repo.GetTexts(entity, repo.GetVerse(2), repo.GetVerse(2), new QueryParser(new TextQueryLexer("waters", false)).Parse()));
-            repo.RemoveTranslation(translation.Id);
+            repo.RemoveTranslation(translation);
         }
 
         [Fact]
@@ -140,12 +138,12 @@ namespace SylaVo.Tests
         public void TheProviderAnswersOtherAppsAndRefusesUnsupportedCalls()
         {
             var resolver = app.Context.ContentResolver;
-            var translation = repo.AddTranslation("Provided", "PRV", "i", new Uri("http://127.0.0.1/provided"));
+            var translation = repo.AddTranslation("Provided", "PRV", "i", new Uri("http://127.0.0.1/provided")).Id;
             var translations = MiroviaSqlCpDatabase.TranslationConstants.ContentUri;
-            var one = Android.Net.Uri.WithAppendedPath(translations, translation.Id.ToString());
+            var one = Android.Net.Uri.WithAppendedPath(translations, translation.ToString());
             var all = resolver.Query(translations, new[] { "_id", "name" }, "abbrev = ?", new[] { "PRV" }, null);
             Assert.True(all.MoveToFirst());
-            Assert.Equal(translation.Id, all.GetInt(all.GetColumnIndex("_id")));
+            Assert.Equal(translation, all.GetInt(all.GetColumnIndex("_id")));
             var picked = new ContentValues();
             picked.Put("pick_time", 4102444800L);
             Assert.Equal(1, resolver.Update(one, picked, null, null));
@@ -161,7 +159,7 @@ namespace SylaVo.Tests
             Assert.Equal("Caller", repo.GetApp(int.Parse(inserted.LastPathSegment)).Name);
             Assert.Equal(1, resolver.Delete(inserted, null, null));
             Assert.Null(repo.GetApp("Caller"));
-            repo.RemoveTranslation(translation.Id);
+            repo.RemoveTranslation(translation);
 
             var values = new ContentValues();
             values.Put("number", 1);

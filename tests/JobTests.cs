@@ -145,7 +145,7 @@ namespace SylaVo.Tests
                 });
                 app.Home();
             }
-            Assert.False(app.View<Button>(R.Id.btnPrevChapter).Enabled == false);
+            Assert.True(app.View<Button>(R.Id.btnPrevChapter).Enabled);
             Press(R.Id.btnNextChapter);
             Assert.Equal("Genesis 1 (TB)", PickText);
             Assert.EndsWith("31 text of Gen.1.31 ", PassageText);
@@ -261,10 +261,12 @@ namespace SylaVo.Tests
             var titles = ((Menu)menu.Menu).Items.Select(i => i.Title).ToList();
             Assert.Contains("Other", titles);
             Assert.DoesNotContain("Reader", titles);
-            var picks = app.Repo.GetPassagePicks().Count;
+            var other = app.Repo.GetApp("Other").Id;
             menu.Select(((Menu)menu.Menu).Items.Single(i => i.Title == "Other"));
             app.Settle();
             Assert.Null(app.Repo.GetApp("Other"));
+            var stored = app.Context.ContentResolver.Query(MiroviaSqlCpDatabase.AppPassagePickConstants.ContentUri, null, "app_id = ?", new[] { other.ToString() }, null);
+            Assert.True(stored.MoveToFirst());
             Assert.Null(app.Dialog);
         }
     }

@@ -89,7 +89,7 @@ namespace Android
             return strings[name];
         }
 
-        // A literal, or @string/name read through the strings, or @+id/name through the ids.
+        // A literal, or @string/name read through the strings.
         internal static string Text(string value)
         {
             return value != null && value.StartsWith("@string/") ? StringNamed(value.Substring(8)) : value;

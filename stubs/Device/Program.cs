@@ -137,7 +137,7 @@ namespace Device
                     break;
                 case "back":
                     var top = activity?.Shown.LastOrDefault();
-                    var modal = activity?.ContentView.Tree().OfType<AbsListView>().FirstOrDefault(l => l.ActionMode != null);
+                    var modal = ModalList(activity);
                     if (top is AlertDialog open) open.Dismiss();
                     else if (top != null) activity.Shown.Remove(top);
                     else if (contextMenu != null) contextMenu = null;
@@ -163,13 +163,19 @@ namespace Device
                 contextMenuList.SelectContextItem(contextItem);
                 return;
             }
-            var modal = activity?.ContentView.Tree().OfType<AbsListView>().FirstOrDefault(l => l.ActionMode != null);
+            var modal = ModalList(activity);
             if (modal != null && find(modal.ActionMode.Menu) is MenuItem actionItem)
             {
                 modal.SelectActionItem(actionItem);
                 return;
             }
             throw new ArgumentException("No menu item " + title);
+        }
+
+        // The list whose action mode is open, if any.
+        static AbsListView ModalList(Activity activity)
+        {
+            return activity?.ContentView.Tree().OfType<AbsListView>().FirstOrDefault(l => l.ActionMode != null);
         }
 
         static string Screen()
@@ -192,7 +198,7 @@ namespace Device
                     text.AppendLine("  [popup menu] " + string.Join(" | ", ((Menu)popup.Menu).Items.Select(i => i.Title)));
             }
             if (contextMenu != null) text.AppendLine("  [context menu] " + string.Join(" | ", contextMenu.Items.Select(i => i.Title)));
-            var modal = activity.ContentView.Tree().OfType<AbsListView>().FirstOrDefault(l => l.ActionMode != null);
+            var modal = ModalList(activity);
             if (modal != null) text.AppendLine($"  [action mode] {modal.ActionMode.Title}: " + string.Join(" | ", modal.ActionMode.Menu.Items.Select(i => i.Title)));
             lock (NotificationManager.Posted)
                 foreach (var posted in NotificationManager.Posted)
