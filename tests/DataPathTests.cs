@@ -87,6 +87,16 @@ namespace SylaVo.Tests
             Assert.Equal("Genesis", kept.GetBook(Book.GENESIS).Name);
             Assert.Equal("c", repo.GetTexts(kept, repo.GetVerse(1), repo.GetVerse(1)).Single().Text);
             repo.RemoveTranslation(second);
+
+            var together = new System.Threading.Barrier(4);
+            var twins = Enumerable.Range(0, 4).Select(n => System.Threading.Tasks.Task.Factory.StartNew(() =>
+            {
+                together.SignalAndWait();
+                try { return repo.AddTranslation("Twin", "TWIN" + n, "i", new Uri("http://127.0.0.1/twin" + n)).Id; }
+                catch (InvalidOperationException) { return 0; }
+            }, System.Threading.Tasks.TaskCreationOptions.LongRunning)).ToList();
+            app.Until(() => twins.All(t => t.IsCompleted));
+            repo.RemoveTranslation(Assert.Single(twins, t => t.Result != 0).Result);
         }
 
         [Fact]
@@ -151,6 +161,12 @@ namespace SylaVo.Tests
             Assert.True(read.MoveToFirst());
             Assert.Equal(4102444800L, read.GetLong(read.GetColumnIndex("pick_time")));
             Assert.Equal("Provided", read.GetString(read.GetColumnIndex("name")));
+            var neighbour = repo.AddTranslation("Neighbour", "NBR", "i", new Uri("http://127.0.0.1/neighbour")).Id;
+            var mine = resolver.Query(one, null, "abbrev = ? OR abbrev = ?", new[] { "NBR", "PRV" }, null);
+            Assert.True(mine.MoveToFirst());
+            Assert.Equal(translation, mine.GetInt(mine.GetColumnIndex("_id")));
+            Assert.False(mine.MoveToNext());
+            repo.RemoveTranslation(neighbour);
 
             var appValues = new ContentValues();
             appValues.Put("name", "Caller");

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Android.App;
 using Android.Content;
+using Android.OS;
 using Android.Views;
 using Android.Widget;
 using SylaVo.Application.Android.Reader;
@@ -94,6 +95,14 @@ namespace SylaVo.Tests
             Assert.Equal("Genesis 1:1 (TB)", PickText);
             Assert.Equal("1 text of Gen.1.1 ", PassageText);
             Assert.NotNull(app.Repo.GetApp(ReaderManager.ReaderAppName));
+
+            var other = app.Repo.AddTranslation("Other", "OTH", "", new Uri("http://127.0.0.1/other"));
+            app.Repo.AddBook(other, Book.GENESIS, "Genesis");
+            app.Repo.AddText(other, 1, "other text");
+            var passage = new Passage(false);
+            Assert.Equal("1 text of Gen.1.1 ", passage.GetText(Manager.SelectedTranslation));
+            Assert.Equal("1 other text ", passage.GetText(other));
+            app.Repo.RemoveTranslation(other);
         }
 
         [Fact]
@@ -189,6 +198,25 @@ namespace SylaVo.Tests
             app.Tap(app.Nth<Button>(1));                                       // Cancel
             app.Home();
             Assert.Equal("Genesis 1:1-3; John 3:16 (TB)", PickText);
+
+            var partial = app.Repo.AddTranslation("Partial", "PART", "", new Uri("http://127.0.0.1/partial"));
+            app.Repo.AddBook(partial, Book.GENESIS, "Genesis");
+            app.Repo.AddBook(partial, Book.JOHN, "John");
+            Manager.SelectedTranslation = partial;
+            try
+            {
+                app.Tap(app.View<Button>(R.Id.btnSelectPassage));
+                app.Nth<Spinner>(0).SetSelection(1, false); app.Settle();        // the second book it has
+                Assert.Equal("John", Item(app.Nth<Spinner>(0), app.Nth<Spinner>(0).SelectedItemPosition));
+                Assert.Equal(21, app.Nth<Spinner>(1).Adapter.Count);
+                Assert.Equal("John", Item(app.Nth<Spinner>(3), app.Nth<Spinner>(3).SelectedItemPosition));
+            }
+            finally
+            {
+                app.Home();
+                app.Repo.RemoveTranslation(partial);
+                Manager.SelectedTranslation = null;
+            }
         }
 
         [Fact]
@@ -249,6 +277,14 @@ namespace SylaVo.Tests
             app.Dialog.Click("OK");
             Search("light AND", true);
             Assert.Equal("Error", app.Dialog.Title);
+
+            var left = app.Current;                                            // leaving while it searches
+            left.Shown.Clear();
+            app.View<EditText>(R.Id.txtSearchQuery).Text = "zebra";
+            app.View<EditText>(R.Id.txtSearchQuery).OnEditorAction(Android.Views.InputMethods.ImeAction.Search);
+            left.Finish();
+            Looper.PumpUntil(() => left.Shown.Any(), TimeSpan.FromSeconds(5));
+            Assert.Empty(left.Shown);
         }
 
         [Fact]

@@ -86,6 +86,7 @@ namespace SylaVo.Data.SqlContentProvider.Provider
 				case MiroviaUriMatcherCode.AllPassagePicks:
 				case MiroviaUriMatcherCode.AllAppPassagePicks:
 					long id = database.WritableDatabase.InsertOrThrow(CollectionNames[miroviaUriMatcherCode], null, values);
+					Context.ContentResolver.NotifyChange(uri, null);
 					return ContentUris.WithAppendedId(uri, id);
 				default:
 					throw new ArgumentException(string.Format("Invalid insert URI {0}", uri));
@@ -278,7 +279,7 @@ namespace SylaVo.Data.SqlContentProvider.Provider
 		static void AddIdToSelection(string id, string selection, string[] selectionArgs,
 			out string selectionWithId, out string[] selectionArgsWithId)
 		{
-			string selectionFormat = string.IsNullOrEmpty(selection) ? "{0} = ?" : "{1} AND {0} = ?";
+			string selectionFormat = string.IsNullOrEmpty(selection) ? "{0} = ?" : "({1}) AND {0} = ?";
 			selectionWithId = string.Format(selectionFormat, BaseColumns.Id, selection);
 			if (selectionArgs != null)
 			{

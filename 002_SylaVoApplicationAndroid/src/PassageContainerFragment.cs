@@ -131,12 +131,13 @@ namespace SylaVo.Application.Android
 		protected override void OnErrorShowingResume()
 		{
 			var transaction = ChildFragmentManager.BeginTransaction();
-			// Old passage fragments are removed in the same transaction that adds the new ones, so
-			// a resume never shows both sets.
+			// Old passage fragments are removed in the same transaction that adds the new ones, and
+			// their containers go with them, so a resume never shows both sets.
 			foreach (var passageFrag in passageFrags)
 			{
 				transaction.Remove(passageFrag);
 			}
+			grpContainer.RemoveAllViews();
 			if (translationEntity != null)
 			{
 				btnSelectTranslation.Text = translationEntity.Abbrev;

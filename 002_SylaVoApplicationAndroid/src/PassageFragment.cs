@@ -97,6 +97,9 @@ namespace SylaVo.Application.Android
 		protected override void OnErrorShowingResume()
 		{
 			var transaction = ChildFragmentManager.BeginTransaction();
+			// The pickers of an earlier resume, and their containers, give way to the new ones.
+			if (refBegin != null) transaction.Remove(refBegin).Remove(refEnd);
+			grpReferencesContainer.RemoveAllViews();
 			// Both reference fragments share one transaction so they appear together, begin above
 			// end.
 			refBegin = AddReferenceFragment(grpReferencesContainer, translationEntity, psgBuilder.Begin,

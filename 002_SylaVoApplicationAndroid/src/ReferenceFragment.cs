@@ -80,9 +80,10 @@ namespace SylaVo.Application.Android
 			refBuilder?.SetVerse(verse);
 			if (book != default(Book))
 			{
-				// Spinner positions are zero-based while book, chapter and verse numbers start at
-				// 1, so book 3 is position 2. Passing false skips the selection animation.
-				lstBook.SetSelection((int)book - 1, false);
+				// A book's position is its place in the translation's book list, which may lack
+				// books. Chapter and verse numbers start at 1, so chapter 3 is position 2. Passing
+				// false skips the selection animation.
+				lstBook.SetSelection(translationEntity.Books.TakeWhile(b => b.Book != book).Count(), false);
 				PopulateChapterSpinner();
 			}
 			if (chapter != null)
@@ -132,13 +133,13 @@ namespace SylaVo.Application.Android
 			lstBook.Adapter = adapter;
 			
 			Book? selected = refBuilder?.GetBook();
-			// Uses position = book number - 1, matching the cast in LstBook_ItemSelected.
-			if (selected != default(Book)) lstBook.SetSelection((int)selected.Value - 1, false);
+			// Uses the book's place in the list, as LstBook_ItemSelected reads it back.
+			if (selected != default(Book)) lstBook.SetSelection(translationEntity.Books.TakeWhile(b => b.Book != selected).Count(), false);
 		}
 		
 		void LstBook_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
 		{
-			var book = (Book)(e.Position + 1);
+			var book = translationEntity.Books.ElementAt(e.Position).Book;
 			// Spinners fire ItemSelected for programmatic selections too; the equality check stops
 			// those from resetting the chapter list.
 			if (refBuilder.GetBook() != book)

@@ -248,8 +248,8 @@ namespace SylaVo.Application.Android.Reader
         /// </summary>
         protected override void OnStop()
         {
-            // Dropping the token source on stop lets a later search start with a fresh one; a
-            // search already running keeps its own token.
+            // Dropping the token source on stop cancels a search still running, and lets a later
+            // search start with a fresh one.
             ReaderManager.AppManager.SearchCts = null;
 
             base.OnStop();
@@ -289,8 +289,8 @@ namespace SylaVo.Application.Android.Reader
                 imm.HideSoftInputFromWindow(CurrentFocus.WindowToken, 0);
             }
 
-            // Each search gets a new token source; passing its token to Task.Run means a search
-            // cancelled before it starts never runs.
+            // Each search gets a new token source, which cancels the one before. Only the work
+            // checks the token, so a search cancelled before it starts ends quietly.
             ReaderManager.AppManager.SearchCts = new CancellationTokenSource();
             CancellationToken token = ReaderManager.AppManager.SearchCts.Token;
             await Task.Run(
@@ -305,7 +305,7 @@ namespace SylaVo.Application.Android.Reader
 
                         // The search runs off the UI thread; the progress callback may be called
                         // from there, so every view change goes back through RunOnUiThread.
-                        searchResults = ReaderManager.AppManager.SearchAndGetSearchResults(
+                        var results = ReaderManager.AppManager.SearchAndGetSearchResults(
                             progress =>
                             {
                                 RunOnUiThread(
@@ -338,6 +338,14 @@ namespace SylaVo.Application.Android.Reader
                             {
                                 try
                                 {
+                                    // A search cancelled by a newer one, or by leaving the screen,
+                                    // shows nothing.
+                                    if (token.IsCancellationRequested)
+                                    {
+                                        return;
+                                    }
+
+                                    searchResults = results;
                                     // An empty result list shows an information dialog, but
                                     // UpdateUi still runs so the old hits are cleared.
                                     if (!searchResults.Any())
@@ -385,8 +393,7 @@ namespace SylaVo.Application.Android.Reader
                                 ShowError(ex, false);
                             });
                     }
-                },
-                token).ConfigureAwait(false);
+                }).ConfigureAwait(false);
         }
 
         private void UpdateUi()

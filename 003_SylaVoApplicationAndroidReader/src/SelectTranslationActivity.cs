@@ -136,7 +136,9 @@ namespace SylaVo.Application.Android.Reader
 			try
 			{
 				// The notification is posted before the download starts, so an invalid address
-				// still shows it as failed through the catch.
+				// still shows it as failed through the catch. A failed add before this one left
+				// its text, icon and end on the builder, so they are set back first.
+				notifBuilder.SetContentText(null).SetSmallIcon(Resource.Drawable.Download).SetOngoing(true);
 				notifMgr.Notify(NotifId, notifBuilder.Build());
 
 				await ReaderManager.AppManager.AddTranslationAsync(new Uri(osisUrl), (progress, message) =>

@@ -105,13 +105,13 @@ namespace SylaVo.BusinessLogic.Reader
 		{
 			using (var client = new HttpClient())
 			{
-				var response = await client.GetAsync(osisUrl);
+				using var response = await client.GetAsync(osisUrl);
 				if (!response.IsSuccessStatusCode)
 				{
 					throw new ArgumentException($"Failed to get OSIS data from URL {osisUrl}");
 				}
 
-				var stream = await response.Content.ReadAsStreamAsync();
+				using var stream = await response.Content.ReadAsStreamAsync();
 
 				var ns = XNamespace.Get("http://www.bibletechnologies.net/2003/OSIS/namespace");
 				var osisText = ns + "osisText";

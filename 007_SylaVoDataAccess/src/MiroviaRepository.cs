@@ -19,11 +19,24 @@ namespace SylaVo.DataAccess
     public class MiroviaRepository
     {
         /// <summary>
-        /// Shared by every instance because it is static. Recursion is allowed, so a method that
-        /// already holds it may call another method that takes it again.
+        /// Shared by every instance because it is static. Writes hold it alone, so a check and the
+        /// insert after it are not split by another write; recursion is allowed, so a write may
+        /// call another write. Reads take no part: each read waits for the main thread to build its
+        /// loader, so a read holding it would deadlock with a write on the main thread.
         /// </summary>
         private static readonly ReaderWriterLockSlim RepoRwLock =
             new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+
+        /// <summary>
+        /// Holds the write lock for the length of a using block.
+        /// </summary>
+        private sealed class WriteLockScope : IDisposable
+        {
+            public WriteLockScope() { RepoRwLock.EnterWriteLock(); }
+
+            public void Dispose() { RepoRwLock.ExitWriteLock(); }
+        }
+
         /// <summary>
         /// Guards only the one-time creation of AppSystemRepo in Initialize.
         /// </summary>
@@ -70,7 +83,7 @@ namespace SylaVo.DataAccess
         
         public TranslationEntity AddTranslation(string name, string abbrev, string info, Uri osisUrl)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 // Validation runs before the insert, so a duplicate name, abbreviation or OSIS URL
                 // throws and nothing is written.
@@ -83,7 +96,6 @@ namespace SylaVo.DataAccess
         
         public ReadOnlyCollection<TranslationEntity> GetTranslations()
         {
-            using (RepoRwLock)
             {
                 var translations = this.db.ReadTranslations();
                 return (translations
@@ -100,7 +112,7 @@ namespace SylaVo.DataAccess
         /// </summary>
         public TranslationEntity GetTranslation(int translationId)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 TranslationEntity translation = null;
                 if (this.db.UpdateTranslation(translationId, Helpers.EpochNow) == 1)
@@ -114,7 +126,6 @@ namespace SylaVo.DataAccess
         
         public TranslationEntity GetLastTranslation()
         {
-            using (RepoRwLock)
             {
                 var translationData = this.db.ReadLastTranslation();
                 return translationData != null ? new TranslationEntity(this, translationData) : null;
@@ -135,7 +146,7 @@ namespace SylaVo.DataAccess
         {
             if (this.GetTranslation(translationId) != null)
             {
-                using (RepoRwLock)
+                using (new WriteLockScope())
                 {
                     // Here "lastBook" holds book number 1 and "firstBook" holds the highest book
                     // number this translation has. The names are used as they stand.
@@ -187,7 +198,7 @@ namespace SylaVo.DataAccess
         
         public void AddBook(TranslationEntity translationEntity, Constants.Book book, string name)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.ValidateBook(translationEntity, book, name);
                 this.db.CreateBook(translationEntity.Id, (int) book, name);
@@ -196,7 +207,6 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<BookEntity> GetBooks()
         {
-            using (RepoRwLock)
             {
                 var books = this.db.ReadBooks();
                 return (books
@@ -208,7 +218,6 @@ namespace SylaVo.DataAccess
 
         public BookEntity GetBook(int bookId)
         {
-            using (RepoRwLock)
             {
                 var bookData = this.db.ReadBook(bookId);
                 return bookData != null ? new BookEntity(this, bookData, null) : null;
@@ -222,7 +231,7 @@ namespace SylaVo.DataAccess
         
         public void RemoveBook(int bookId)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.db.DeleteBook(bookId);
             }
@@ -230,7 +239,7 @@ namespace SylaVo.DataAccess
         
         public void AddChapter(Constants.Book book, int number)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.ValidateChapter(book, number);
                 this.db.CreateChapter((int) book, number);
@@ -239,7 +248,6 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<ChapterEntity> GetChapters()
         {
-            using (RepoRwLock)
             {
                 var chapters = this.db.ReadChapters();
                 return (chapters
@@ -251,7 +259,6 @@ namespace SylaVo.DataAccess
 
         public ChapterEntity GetChapter(int chapterId)
         {
-            using (RepoRwLock)
             {
                 // Only reads the cache. Entries get there through CacheChapter, and a miss is not
                 // added here. A cache hit skips the database, so a chapter deleted later can still
@@ -267,7 +274,7 @@ namespace SylaVo.DataAccess
 
         public void AddVerse(int chapterId, int number)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.ValidateVerse(chapterId, number);
                 this.db.CreateVerse(chapterId, number);
@@ -276,7 +283,6 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<VerseEntity> GetVerses()
         {
-            using (RepoRwLock)
             {
                 var verses = this.db.ReadVerses();
                 return (verses
@@ -288,7 +294,6 @@ namespace SylaVo.DataAccess
 
         public VerseEntity GetVerse(int verseId)
         {
-            using (RepoRwLock)
             {
                 // As with chapters, a miss is not cached here; only CacheVerse fills this cache.
                 if (!this.verseCache.TryGetValue(verseId, out VerseEntity verseEntity))
@@ -302,7 +307,6 @@ namespace SylaVo.DataAccess
 
         public VerseEntity GetVerse(Constants.Book book, int chapterNumber, int verseNumber)
         {
-            using (RepoRwLock)
             {
                 var verseData = this.db.ReadVerse((int) book, chapterNumber, verseNumber);
                 return verseData != null ? new VerseEntity(this, verseData, null) : null;
@@ -311,7 +315,7 @@ namespace SylaVo.DataAccess
         
         public void AddText(TranslationEntity translationEntity, int verseId, string text)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.ValidateText(translationEntity, verseId, text);
                 this.db.CreateText(translationEntity.Id, verseId, text);
@@ -322,7 +326,6 @@ namespace SylaVo.DataAccess
             TranslationEntity translationEntity, VerseEntity begin, VerseEntity end,
             IQueryTerm searchQuery = null)
         {
-            using (RepoRwLock)
             {
                 // The filter is null, meaning no filtering, only when there is no translation, no
                 // search query and at least one range end is missing. A range needs both begin and
@@ -347,7 +350,6 @@ namespace SylaVo.DataAccess
         
         public TextEntity GetText(int textId)
         {
-            using (RepoRwLock)
             {
                 var textData = this.db.ReadText(textId);
                 return textData != null ? new TextEntity(this, textData, null, null) : null;
@@ -362,10 +364,13 @@ namespace SylaVo.DataAccess
         public void RemoveText(int textId)
         {
             // The GetText call is only an existence check. Deleting an unknown id does nothing.
-            if (this.GetText(textId) != null)
+            var textEntity = this.GetText(textId);
+            if (textEntity != null)
             {
-                using (RepoRwLock)
+                using (new WriteLockScope())
                 {
+                    // The cached copy goes too, so a lookup by translation and verse misses it.
+                    this.textCache.Remove(new Tuple<int, int>(textEntity.Translation.Id, textEntity.Verse.Id));
                     this.db.DeleteText(textId);
                 }
             }
@@ -373,7 +378,7 @@ namespace SylaVo.DataAccess
 
         public AppEntity AddApp(string name, string package)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.ValidateApp(name, package);
                 var appData = this.db.CreateApp(name, package);
@@ -383,7 +388,6 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<AppEntity> GetApps()
         {
-            using (RepoRwLock)
             {
                 var apps = this.db.ReadApps();
                 return (apps?.Select(appData => new AppEntity(this, appData)).ToList() 
@@ -394,7 +398,6 @@ namespace SylaVo.DataAccess
 
         public AppEntity GetApp(int appId)
         {
-            using (RepoRwLock)
             {
                 var appData = this.db.ReadApp(appId);
                 return appData != null ? new AppEntity(this, appData) : null;
@@ -403,7 +406,6 @@ namespace SylaVo.DataAccess
         
         public AppEntity GetApp(string name)
         {
-            using (RepoRwLock)
             {
                 var appData = this.db.ReadApp(name);
                 return appData != null ? new AppEntity(this, appData) : null;
@@ -419,7 +421,7 @@ namespace SylaVo.DataAccess
         {
             if (this.GetApp(appId) != null)
             {
-                using (RepoRwLock)
+                using (new WriteLockScope())
                 {
                     this.db.DeleteApp(appId);
                 }
@@ -428,7 +430,7 @@ namespace SylaVo.DataAccess
         
         public PassagePickEntity AddPassagePick(int passageHash, string passageId, AppEntity appEntity)
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 // Reuses an existing pick with the same hash and id, so each distinct passage has
                 // one row. Every call still adds a new app-pick record with the current epoch
@@ -442,7 +444,6 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<PassagePickEntity> GetPassagePicks()
         {
-            using (RepoRwLock)
             {
                 var passagePicks = this.db.ReadPassagePicks();
                 return (passagePicks
@@ -459,7 +460,6 @@ namespace SylaVo.DataAccess
         /// </summary>
         public ReadOnlyCollection<PassagePickEntity> GetRecentPassagePicks(AppEntity appEntity)
         {
-            using (RepoRwLock)
             {
                 var passagePicks = new List<PassagePickEntity>();
                 var offset = 0;
@@ -491,7 +491,6 @@ namespace SylaVo.DataAccess
         
         public PassagePickEntity GetPassagePick(int passagePickId)
         {
-            using (RepoRwLock)
             {
                 var passagePickData = this.db.ReadPassagePick(passagePickId);
                 return passagePickData != null ? new PassagePickEntity(this, passagePickData) : null;
@@ -500,7 +499,6 @@ namespace SylaVo.DataAccess
         
         public PassagePickEntity GetLastPassagePick(AppEntity appEntity)
         {
-            using (RepoRwLock)
             {
                 var passagePickData = this.db.ReadLastPassagePick(appEntity.Id);
                 return passagePickData != null ? new PassagePickEntity(this, passagePickData) : null;
@@ -516,7 +514,7 @@ namespace SylaVo.DataAccess
         {
             if (this.GetPassagePick(passagePickId) != null)
             {
-                using (RepoRwLock)
+                using (new WriteLockScope())
                 {
                     this.db.DeletePassagePick(passagePickId);
                 }
@@ -529,7 +527,7 @@ namespace SylaVo.DataAccess
         /// </summary>
         public void BeginBatch()
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.db.BeginBatch();
             }
@@ -537,7 +535,7 @@ namespace SylaVo.DataAccess
         
         public void CommitBatch()
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.db.CommitBatch();
             }
@@ -545,7 +543,7 @@ namespace SylaVo.DataAccess
         
         public void EndBatch()
         {
-            using (RepoRwLock)
+            using (new WriteLockScope())
             {
                 this.db.EndBatch();
             }
@@ -553,7 +551,6 @@ namespace SylaVo.DataAccess
         
         public ChapterEntity GetBookChapter(Constants.Book book, int chapterNumber)
         {
-            using (RepoRwLock)
             {
                 var chapterData = this.db.ReadBookChapter((int) book, chapterNumber);
                 return chapterData != null ? new ChapterEntity(this, chapterData) : null;
@@ -562,7 +559,6 @@ namespace SylaVo.DataAccess
 
         public VerseEntity GetChapterVerse(ChapterEntity chapterEntity, int verseNumber)
         {
-            using (RepoRwLock)
             {
                 var verseData = this.db.ReadChapterVerse(chapterEntity.Id, verseNumber);
                 return verseData != null ? new VerseEntity(this, verseData, null) : null;
@@ -571,7 +567,6 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<VerseEntity> GetVerses(int beginVerseId, int endVerseId)
         {
-            using (RepoRwLock)
             {
                 var verses = this.db.ReadVerses(beginVerseId, endVerseId);
                 return (verses
@@ -583,7 +578,6 @@ namespace SylaVo.DataAccess
 
         internal ReadOnlyCollection<BookEntity> GetTranslationBooks(TranslationEntity translationEntity)
         {
-            using (RepoRwLock)
             {
                 var books = this.db.ReadTranslationBooks(translationEntity.Id);
                 return (books
@@ -595,7 +589,6 @@ namespace SylaVo.DataAccess
         
         internal BookEntity GetTranslationBook(TranslationEntity translationEntity, Constants.Book book)
         {
-            using (RepoRwLock)
             {
                 var bookData = this.db.ReadTranslationBook(translationEntity.Id, (int) book);
                 return bookData != null ? new BookEntity(this, bookData, translationEntity) : null;
@@ -604,7 +597,6 @@ namespace SylaVo.DataAccess
         
         internal TranslationEntity GetBookTranslation(BookEntity bookEntity)
         {
-            using (RepoRwLock)
             {
                 var translationData = this.db.ReadBookTranslation(bookEntity.Id);
                 return translationData != null ? new TranslationEntity(this, translationData) : null;
@@ -621,7 +613,6 @@ namespace SylaVo.DataAccess
         
         internal ReadOnlyCollection<ChapterEntity> GetBookChapters(BookEntity bookEntity)
         {
-            using (RepoRwLock)
             {
                 var chapters = this.db.ReadBookChapters((int) bookEntity.Book);
                 return (chapters
@@ -638,7 +629,6 @@ namespace SylaVo.DataAccess
 
         internal ReadOnlyCollection<VerseEntity> GetChapterVerses(ChapterEntity chapterEntity)
         {
-            using (RepoRwLock)
             {
                 var verses = this.db.ReadChapterVerses(chapterEntity.Id);
                 return (verses
@@ -650,7 +640,6 @@ namespace SylaVo.DataAccess
 
         internal ChapterEntity GetVerseChapter(VerseEntity verseEntity)
         {
-            using (RepoRwLock)
             {
                 var chapterData = this.db.ReadVerseChapter(verseEntity.Id);
                 return chapterData != null ? new ChapterEntity(this, chapterData) : null;
@@ -669,7 +658,6 @@ namespace SylaVo.DataAccess
         
         internal TextEntity GetText(TranslationEntity translationEntity, VerseEntity verseEntity)
         {
-            using (RepoRwLock)
             {
                 if (!this.textCache.TryGetValue(new Tuple<int, int>(translationEntity.Id, verseEntity.Id),
                         out TextEntity textEntity))
@@ -685,7 +673,6 @@ namespace SylaVo.DataAccess
         
         internal TranslationEntity GetTextTranslation(TextEntity textEntity)
         {
-            using (RepoRwLock)
             {
                 var translationData = this.db.ReadTextTranslation(textEntity.Id);
                 return translationData != null ? new TranslationEntity(this, translationData) : null;
@@ -694,7 +681,6 @@ namespace SylaVo.DataAccess
 
         internal VerseEntity GetTextVerse(TextEntity textEntity)
         {
-            using (RepoRwLock)
             {
                 var verseData = this.db.ReadTextVerse(textEntity.Id);
                 return verseData != null ? new VerseEntity(this, verseData, null) : null;
@@ -703,8 +689,8 @@ namespace SylaVo.DataAccess
 
         /// <summary>
         /// Checks run in order, and the first failure throws InvalidOperationException. Each
-        /// uniqueness check queries the database, so a row added between the check and the insert
-        /// is not caught.
+        /// uniqueness check queries the database; callers hold the write lock, so no other
+        /// repository call adds a row between the check and the insert.
         /// </summary>
         private void ValidateTranslation(string name, string abbrev, string info, Uri osisUrl)
         {

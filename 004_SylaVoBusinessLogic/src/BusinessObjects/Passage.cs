@@ -18,6 +18,7 @@ namespace SylaVo.BusinessLogic.BusinessObjects
         private Int32 beginId;
         private Int32 endId;
         private Dictionary<Reference, TextEntity> texts;
+        private Int32 textsTranslationId;
 
         /// <summary>
         /// The default is Genesis 1:1 alone; wholeBible spans Genesis 1:1 to Revelation 22:21.
@@ -182,14 +183,17 @@ namespace SylaVo.BusinessLogic.BusinessObjects
         }
 
         private string text = String.Empty;
+        private Int32 textTranslationId;
 
         public String GetText(TranslationEntity translationEntity, Action<int> updateProgress = null, CancellationToken token = default)
         {
-            if (String.IsNullOrEmpty(this.text))
+            if (String.IsNullOrEmpty(this.text) || this.textTranslationId != translationEntity?.Id)
             {
-                // Built once and cached. Verses without text in the translation are skipped, and
-                // each verse is written as its number, a space, its text and a space.
+                // Built once per translation and cached. Verses without text in the translation
+                // are skipped, and each verse is written as its number, a space, its text and a
+                // space.
                 this.text = this.GetTexts(translationEntity, updateProgress, token).Where(e => e.Value != null).OrderBy(e => e.Key).Aggregate(String.Empty, (acc, next) => $"{acc}{next.Key.Verse.Number} {next.Value.Text} ");
+                this.textTranslationId = translationEntity.Id;
             }
             else
             {
@@ -206,7 +210,7 @@ namespace SylaVo.BusinessLogic.BusinessObjects
             {
                 throw new ArgumentNullException(nameof(translationEntity));
             }
-            if (this.texts == null)
+            if (this.texts == null || this.textsTranslationId != translationEntity.Id)
             {
                 var entities = MiroviaRepository.AppSystemRepo.GetVerses(this.beginId, this.endId);
                 // Assumes GetVerses returns one entity per Id, in order. For Ids 10-13, num is 4.
@@ -222,6 +226,7 @@ namespace SylaVo.BusinessLogic.BusinessObjects
                     updateProgress?.Invoke(100 * i / num);
                 }
                 this.texts = results;
+                this.textsTranslationId = translationEntity.Id;
             }
             updateProgress?.Invoke(100);
 
