@@ -7,7 +7,6 @@ using Android.Net;
 using Android.Provider;
 using Android.Runtime;
 using SylaVo.DataAccess;
-using SylaVo.Data.SqlContentProvider.Provider;
 using static SylaVo.Data.SqlContentProvider.Provider.MiroviaUriMatcher;
 
 namespace SylaVo.Data.SqlContentProvider.Provider
@@ -41,8 +40,8 @@ namespace SylaVo.Data.SqlContentProvider.Provider
 		public override ICursor Query(global::Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
 		{
 			MiroviaUriMatcherCode miroviaUriMatcherCode = uriMatcher.Match(uri);
-			string selection0;
-			string[] selectionArgs0;
+			string selectionWithId;
+			string[] selectionArgsWithId;
 			switch (miroviaUriMatcherCode)
 			{
 				case MiroviaUriMatcherCode.AllTranslations:
@@ -64,9 +63,9 @@ namespace SylaVo.Data.SqlContentProvider.Provider
 				case MiroviaUriMatcherCode.OnePassagePick:
 				case MiroviaUriMatcherCode.OneAppPassagePick:
 					AddIdToSelection(uri.LastPathSegment, selection, selectionArgs,
-						out selection0, out selectionArgs0);
+						out selectionWithId, out selectionArgsWithId);
 					return database.ReadableDatabase.Query(CollectionNames[miroviaUriMatcherCode], projection,
-						selection0, selectionArgs0, null, null, sortOrder);
+						selectionWithId, selectionArgsWithId, null, null, sortOrder);
 				default:
 					throw new ArgumentException(string.Format("Invalid query URI {0}", uri));
 			}
@@ -96,8 +95,8 @@ namespace SylaVo.Data.SqlContentProvider.Provider
 		public override int Update(global::Android.Net.Uri uri, ContentValues values, string selection, string[] selectionArgs)
 		{
 			int result;
-			string selection0;
-			string[] selectionArgs0;
+			string selectionWithId;
+			string[] selectionArgsWithId;
 			MiroviaUriMatcherCode miroviaUriMatcherCode = uriMatcher.Match(uri);
 			switch (miroviaUriMatcherCode)
 			{
@@ -107,9 +106,9 @@ namespace SylaVo.Data.SqlContentProvider.Provider
 					break;
 				case MiroviaUriMatcherCode.OneTranslation:
 					AddIdToSelection(uri.LastPathSegment, selection, selectionArgs,
-						out selection0, out selectionArgs0);
+						out selectionWithId, out selectionArgsWithId);
 					result = database.WritableDatabase.Update(
-						CollectionNames[miroviaUriMatcherCode], values, selection0, selectionArgs0);
+						CollectionNames[miroviaUriMatcherCode], values, selectionWithId, selectionArgsWithId);
 					break;
 				case MiroviaUriMatcherCode.AllBooks:
 				case MiroviaUriMatcherCode.OneBook:
@@ -142,8 +141,8 @@ namespace SylaVo.Data.SqlContentProvider.Provider
 		public override int Delete(global::Android.Net.Uri uri, string selection, string[] selectionArgs)
 		{
 			int result;
-			string selection0;
-			string[] selectionArgs0;
+			string selectionWithId;
+			string[] selectionArgsWithId;
 			MiroviaUriMatcherCode miroviaUriMatcherCode = uriMatcher.Match(uri);
 			switch (miroviaUriMatcherCode)
 			{
@@ -169,9 +168,9 @@ namespace SylaVo.Data.SqlContentProvider.Provider
 				case MiroviaUriMatcherCode.OnePassagePick:
 				case MiroviaUriMatcherCode.OneAppPassagePick:
 					AddIdToSelection(uri.LastPathSegment, selection, selectionArgs,
-						out selection0, out selectionArgs0);
+						out selectionWithId, out selectionArgsWithId);
 					result = database.WritableDatabase.Delete(
-						CollectionNames[miroviaUriMatcherCode], selection0, selectionArgs0);
+						CollectionNames[miroviaUriMatcherCode], selectionWithId, selectionArgsWithId);
 					break;
 				default:
 					throw new ArgumentException(string.Format("Invalid delete URI {0}", uri));
