@@ -90,20 +90,20 @@ namespace SylaVo.Application.Android
 		protected override View OnErrorShowingCreateView(LayoutInflater inflater, ViewGroup container,
 			Bundle savedInstanceState)
 		{
-			var container_view = inflater.Inflate(Resource.Layout.PassageContainer, container, false) as
+			var containerView = inflater.Inflate(Resource.Layout.PassageContainer, container, false) as
 				LinearLayout;
 			// Child indexes follow the PassageContainer layout; reordering views there breaks
 			// these casts.
-			var titleBar = container_view.GetChildAt(0) as LinearLayout;
+			var titleBar = containerView.GetChildAt(0) as LinearLayout;
 			btnSelectTranslation = titleBar.GetChildAt(1) as Button;
 			btnSelectTranslation.Click += MiroviaAppActivity.OnErrorShowingEvent(Context, BtnSelectTranslation_Click);
 			btnSelectRecentPassage = titleBar.GetChildAt(3) as ImageButton;
 			btnSelectRecentPassage.Click += MiroviaAppActivity.OnErrorShowingEvent(Context, BtnSelectRecentPassage_Click);
-			var scrollView = container_view.GetChildAt(1) as NestedScrollView;
+			var scrollView = containerView.GetChildAt(1) as NestedScrollView;
 			grpContainer = scrollView.GetChildAt(0) as LinearLayout;
-			btnAddPassage = container_view.GetChildAt(2) as FloatingActionButton;
+			btnAddPassage = containerView.GetChildAt(2) as FloatingActionButton;
 			btnAddPassage.Click += MiroviaAppActivity.OnErrorShowingEvent(Context, BtnAddPassage_Click);
-			var bottomBar = container_view.GetChildAt(3) as LinearLayout;
+			var bottomBar = containerView.GetChildAt(3) as LinearLayout;
 			btnCancel = bottomBar.GetChildAt(0) as Button;
 			btnCancel.Click += MiroviaAppActivity.OnErrorShowingEvent(Context, BtnCancel_Click);
 			btnOk = bottomBar.GetChildAt(1) as Button;
@@ -121,11 +121,11 @@ namespace SylaVo.Application.Android
 			{
 				var parcelablePassages = Arguments.GetParcelableArrayList(PassageParcelsKey);
 				passages = parcelablePassages.Cast<ParcelablePassage>()
-					.Select(parcelableParcel => parcelableParcel.GetPassage()).ToList();
+					.Select(parcelablePassage => parcelablePassage.GetPassage()).ToList();
 			}
 			appEntity = MiroviaRepository.AppSystemRepo.GetApp(Arguments.GetInt(AppIdKey));
 
-			return container_view;
+			return containerView;
 		}
 
 		protected override void OnErrorShowingResume()

@@ -37,7 +37,7 @@ namespace SylaVo.Application.Android
 		public static PassageFragment NewInstance(TranslationEntity translation, Reference refBegin,
 			Reference refEnd, int? passageId = null)
 		{
-			var container = new PassageFragment();
+			var fragment = new PassageFragment();
 
 			var args = new Bundle();
 			args.PutInt(TranslationIdKey, translation.Id);
@@ -48,8 +48,8 @@ namespace SylaVo.Application.Android
 				args.PutInt(PassageIdKey, passageId.Value);
 			}
 
-			container.Arguments = args;
-			return container;
+			fragment.Arguments = args;
+			return fragment;
 		}
 
 		#region Methods
@@ -70,7 +70,7 @@ namespace SylaVo.Application.Android
 		protected override View OnErrorShowingCreateView(LayoutInflater inflater, ViewGroup container,
 			Bundle savedInstanceState)
 		{
-			var container_view = inflater.Inflate(Resource.Layout.Passage, container, false) as LinearLayout;
+			var containerView = inflater.Inflate(Resource.Layout.Passage, container, false) as LinearLayout;
 
 			if (Arguments == null)
 			{
@@ -85,13 +85,13 @@ namespace SylaVo.Application.Android
 			// cannot raise a removal.
 			passageId = Arguments.GetInt(PassageIdKey, -1);
 
-			grpReferencesContainer = container_view.GetChildAt(0) as LinearLayout;
-			btnRemove = container_view.GetChildAt(2) as ImageButton;
+			grpReferencesContainer = containerView.GetChildAt(0) as LinearLayout;
+			btnRemove = containerView.GetChildAt(2) as ImageButton;
 			btnRemove.Click += MiroviaAppActivity.OnErrorShowingEvent(Context, BtnRemove_Click);
 			// Only passages that carry a list index can be removed, since removal is reported by
 			// that index.
 			btnRemove.Visibility = passageId != -1 ? ViewStates.Visible : ViewStates.Invisible;
-			return container_view;
+			return containerView;
 		}
 
 		protected override void OnErrorShowingResume()
@@ -119,14 +119,14 @@ namespace SylaVo.Application.Android
 		private ReferenceFragment AddReferenceFragment(ViewGroup container, TranslationEntity translationEntity,
 			Reference reference, global::Android.Support.V4.App.FragmentTransaction fragTrans)
 		{
-			var newRefContainer_id = View.GenerateViewId();
+			var newRefContainerId = View.GenerateViewId();
 			var newRefContainer = new LinearLayout(Context);
-			newRefContainer.Id = newRefContainer_id;
+			newRefContainer.Id = newRefContainerId;
 			container.AddView(newRefContainer);
 
 			var refFragment = ReferenceFragment.NewInstance(translationEntity, reference.Book,
 				reference.Chapter.Number, reference.Verse.Number);
-			fragTrans.Replace(newRefContainer_id, refFragment);
+			fragTrans.Replace(newRefContainerId, refFragment);
 			return refFragment;
 		}
 
