@@ -39,8 +39,7 @@ namespace SylaVo.Application.Android
 		/// </summary>
 		public Java.Lang.Object[] NewArray(int size)
 		{
-			var array = new T[size];
-			return array;
+			return new T[size];
 		}
 
 		#endregion

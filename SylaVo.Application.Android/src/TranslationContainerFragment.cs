@@ -61,12 +61,10 @@ namespace SylaVo.Application.Android
 
         public override bool OnContextItemSelected(IMenuItem item)
         {
-            var action = item.ItemId;
             // Position is the index into the adapter, and event handlers must read the same order
             // that was passed to NewInstance.
             var position = (item.MenuInfo as AdapterView.AdapterContextMenuInfo).Position;
-            var translation = lstTranslationsAdapter[position];
-            switch (action)
+            switch (item.ItemId)
             {
                 case int id when id == Resource.Id.action_select_translation:
                     SelectTranslation(position);
