@@ -53,7 +53,7 @@ namespace SylaVo.Application.Android.Reader
 				var recents = ReaderManager.AppManager.GetRecentPassagePicks();
 				// A missing extra reads as 0, which picks the first recent entry when the list is
 				// not empty.
-				var index = data.GetIntExtra("RECENT_PASSAGE_INDEX", 0);
+				var index = data.GetIntExtra(SelectRecentPassageActivity.RecentPassageIndex, 0);
 				if (index < recents.Count)
 				{
 					passageContainer = Passage.ParsePassageId(recents.ElementAt(index).PassageId).ToList();
@@ -81,11 +81,11 @@ namespace SylaVo.Application.Android.Reader
 			pcFrag = PassageContainerFragment.NewInstance(ReaderManager.AppManager.SelectedTranslation, ReaderManager.AppManager.RunningApp, passageContainer);
 			transaction.Replace(Resource.Id.PassageListContainer, pcFrag);
 
-			pcFrag.ClickSelectTranslation += OnErrorShowingEvent(new EventHandler<EventArgs>(Frag_ClickSelectTranslation));
-			pcFrag.ClickSelectRecentPassage += OnErrorShowingEvent(new EventHandler<EventArgs>(Frag_ClickSelectRecentPassage));
-			pcFrag.PassageContainerChanged += OnErrorShowingEvent(new EventHandler<EventArgs>(Frag_PassageContainerChanged));
-			pcFrag.ClickCancel += OnErrorShowingEvent(new EventHandler<EventArgs>(Frag_ClickCancel));
-			pcFrag.ClickOk += OnErrorShowingEvent(new EventHandler<EventArgs>(Frag_ClickOk));
+			pcFrag.ClickSelectTranslation += OnErrorShowingEvent(Frag_ClickSelectTranslation);
+			pcFrag.ClickSelectRecentPassage += OnErrorShowingEvent(Frag_ClickSelectRecentPassage);
+			pcFrag.PassageContainerChanged += OnErrorShowingEvent(Frag_PassageContainerChanged);
+			pcFrag.ClickCancel += OnErrorShowingEvent(Frag_ClickCancel);
+			pcFrag.ClickOk += OnErrorShowingEvent(Frag_ClickOk);
 
 			transaction.Commit();
 		}
