@@ -75,9 +75,7 @@ namespace SylaVo.Application.Android.Reader
         {
             // The title counts every checked row, not just the one that changed, so Select all and
             // single toggles both show the true total.
-            int nrows = lstSearchResults.CheckedItemCount;
-            string str = GetString(Resource.String.SearchResultSelectedSingular);
-            mode.Title = $"{nrows} {str}";
+            mode.Title = $"{lstSearchResults.CheckedItemCount} {GetString(Resource.String.SearchResultSelectedSingular)}";
         }
 
         /// <summary>
@@ -89,8 +87,7 @@ namespace SylaVo.Application.Android.Reader
         /// MenuItem invocation should continue.</returns>
         public bool OnActionItemClicked(global::Android.Views.ActionMode mode, IMenuItem item)
         {
-            int itemId = item.ItemId;
-            switch (itemId)
+            switch (item.ItemId)
             {
                 // Returns false after checking every row, so the action mode stays open and the
                 // user can still choose Select.

@@ -73,7 +73,7 @@ namespace SylaVo.Application.Android.Reader
 			tcFrag = TranslationContainerFragment.NewInstance(translations.Select(t => $"{t.Name} ({t.Abbrev})"), false);
 			transaction.Replace(Resource.Id.TranslationListContainer, tcFrag);
 
-			tcFrag.ClickAddTranslation += OnErrorShowingEvent(new EventHandler<EventArgs>(Frag_ClickAddTranslation));
+			tcFrag.ClickAddTranslation += OnErrorShowingEvent(Frag_ClickAddTranslation);
 			tcFrag.ClickSelectTranslation += OnErrorShowingEvent<TranslationSelectedEventArgs>(Frag_ClickSelectTranslation);
 			tcFrag.ClickViewTranslation += OnErrorShowingEvent<TranslationSelectedEventArgs>(Frag_ClickViewTranslation);
 			tcFrag.ClickDeleteTranslation += OnErrorShowingEvent<TranslationSelectedEventArgs>(Frag_ClickDeleteTranslation);
