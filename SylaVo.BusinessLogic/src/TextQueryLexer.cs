@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using SylaVo.DataAccess.TextQueryParser;
 using static SylaVo.DataAccess.TextQueryParser.ParseToken;
 
 namespace SylaVo.BusinessLogic
 {
     // -------------------------------------------------------------------------
-    public class TextQueryLexer : System.Collections.Generic.IEnumerator<global::SylaVo.DataAccess.TextQueryParser.ParseToken>
+    public class TextQueryLexer : IEnumerator<ParseToken>
     {
         private readonly string query;
         private readonly Dictionary<TokenType, Regex> patterns;
@@ -15,7 +16,7 @@ namespace SylaVo.BusinessLogic
         /// Simple mode has no operators or brackets. Parentheses stay inside a LikeLit, and a
         /// quote without its closing partner matches nothing, so MoveNext throws.
         /// </summary>
-        private static readonly Dictionary<global::SylaVo.DataAccess.TextQueryParser.ParseToken.TokenType, System.Text.RegularExpressions.Regex> SimplePatterns = new Dictionary<global::SylaVo.DataAccess.TextQueryParser.ParseToken.TokenType, System.Text.RegularExpressions.Regex>
+        private static readonly Dictionary<TokenType, Regex> SimplePatterns = new Dictionary<TokenType, Regex>
         {
             { TokenType.LikeLit, new Regex("^[^\"\\s]+") },
             { TokenType.QuotedLikeLit, new Regex("^\"[^\"]+\"") }
@@ -26,7 +27,7 @@ namespace SylaVo.BusinessLogic
         /// QuotedGlobLit need at least one *, ? or [..] group, so "lov*" is a GlobLit and "love" a
         /// LikeLit. \b keeps "ORDER" a term rather than OR.
         /// </summary>
-        private static readonly Dictionary<global::SylaVo.DataAccess.TextQueryParser.ParseToken.TokenType, System.Text.RegularExpressions.Regex> AdvancedPatterns = new Dictionary<global::SylaVo.DataAccess.TextQueryParser.ParseToken.TokenType, System.Text.RegularExpressions.Regex>
+        private static readonly Dictionary<TokenType, Regex> AdvancedPatterns = new Dictionary<TokenType, Regex>
         {
             { TokenType.Or, new Regex("^OR\\b", RegexOptions.IgnoreCase) },
             { TokenType.And, new Regex("^AND\\b", RegexOptions.IgnoreCase) },
@@ -51,7 +52,7 @@ namespace SylaVo.BusinessLogic
             this.SkipWhitespace();
         }
 
-        public global::SylaVo.DataAccess.TextQueryParser.ParseToken Current { get; private set; }
+        public ParseToken Current { get; private set; }
 
         object System.Collections.IEnumerator.Current
         {
@@ -79,7 +80,7 @@ namespace SylaVo.BusinessLogic
                 // Patterns are anchored with ^, so the match starts at index and its length is
                 // exactly how far to advance.
                 var value = this.patterns[token].Match(input).Value;
-                this.Current = new global::SylaVo.DataAccess.TextQueryParser.ParseToken(token, value);
+                this.Current = new ParseToken(token, value);
                 this.index += value.Length;
                 this.SkipWhitespace();
                 return true;

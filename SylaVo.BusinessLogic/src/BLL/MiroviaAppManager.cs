@@ -59,7 +59,7 @@ namespace SylaVo.BusinessLogic.BLL
                 // clears the cache, so the next read falls back to the last used translation.
                 this.selectedTranslation = value != null
                     ? MiroviaRepository.AppSystemRepo.GetTranslation(value.Id)
-                    : (TranslationEntity)null;
+                    : null;
             }
         }
 
