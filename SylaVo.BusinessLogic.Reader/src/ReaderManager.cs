@@ -145,19 +145,19 @@ namespace SylaVo.BusinessLogic.Reader
 					var bookNames = new Dictionary<Constants.Book, string>();
 					// When chapter 1 already exists, books, chapters and verses are stored, and
 					// the import only adds text against the existing verse ids.
-					var skipShortBookNames = MiroviaRepository.AppSystemRepo.GetChapter(1) != null;
+					var chaptersExist = MiroviaRepository.AppSystemRepo.GetChapter(1) != null;
 					foreach (var bookData in data.Elements(div))
 					{
-						var b = bookData.Attribute(osisIdAttribute).Value;
-						var bk = Constants.OsisBooks[b];
+						var osisBookId = bookData.Attribute(osisIdAttribute).Value;
+						var book = Constants.OsisBooks[osisBookId];
 						var bookTitleData = bookData.Element(title);
 						// Uses the OSIS short title when present, otherwise the default name
 						// supplied at initialization.
 						var bookName =
 							bookTitleData == null || !bookTitleData.Attributes().Any(a => a.Name == osisShortTitleAttribute)
-								? this.bookNames[bk]
+								? this.bookNames[book]
 								: bookTitleData.Attribute(osisShortTitleAttribute).Value;
-						bookNames[bk] = bookName;
+						bookNames[book] = bookName;
 					}
 
 					var chapterId = 0;
@@ -165,21 +165,21 @@ namespace SylaVo.BusinessLogic.Reader
 
 					updateProgress?.Invoke(0, newTranslationEntity.Name);
 
-					if (!skipShortBookNames)
+					if (!chaptersExist)
 					{
 						foreach (var bookData in data.Elements(div))
 						{
 							MiroviaRepository.AppSystemRepo.BeginBatch();
-							var b = bookData.Attribute(osisIdAttribute).Value;
-							var bk = Constants.OsisBooks[b];
-							MiroviaRepository.AppSystemRepo.AddBook(newTranslationEntity, bk, bookNames[bk]);
+							var osisBookId = bookData.Attribute(osisIdAttribute).Value;
+							var book = Constants.OsisBooks[osisBookId];
+							MiroviaRepository.AppSystemRepo.AddBook(newTranslationEntity, book, bookNames[book]);
 							foreach (var chapterData in bookData.Elements(chapter))
 							{
 								// An osisID is dotted; the chapter number is the second part and
 								// the verse number the third, and int.Parse throws on a
 								// non-number, which leads to rollback.
 								var c = int.Parse(chapterData.Attribute(osisIdAttribute).Value.Split('.')[1]);
-								MiroviaRepository.AppSystemRepo.AddChapter(bk, c);
+								MiroviaRepository.AppSystemRepo.AddChapter(book, c);
 								chapterId++;
 								foreach (var verseData in chapterData.Elements(verse))
 								{
@@ -195,15 +195,14 @@ namespace SylaVo.BusinessLogic.Reader
 									// stored chapter ids only when no chapters existed before.
 									MiroviaRepository.AppSystemRepo.AddVerse(chapterId, v);
 									verseId++;
-									var t = verseData.Value;
-									MiroviaRepository.AppSystemRepo.AddText(newTranslationEntity, verseId, t);
+									MiroviaRepository.AppSystemRepo.AddText(newTranslationEntity, verseId, verseData.Value);
 								}
 							}
 
 							MiroviaRepository.AppSystemRepo.CommitBatch();
 							// Progress derives from the book's enum value, e.g. book 33 of 66
 							// reports 50.
-							var progress = (int)bk * 100 / Constants.NumBooks;
+							var progress = (int)book * 100 / Constants.NumBooks;
 							updateProgress?.Invoke(progress, newTranslationEntity.Name);
 						}
 					}
@@ -212,9 +211,9 @@ namespace SylaVo.BusinessLogic.Reader
 						foreach (var bookData in data.Elements(div))
 						{
 							MiroviaRepository.AppSystemRepo.BeginBatch();
-							var b = bookData.Attribute(osisIdAttribute).Value;
-							var bk = Constants.OsisBooks[b];
-							MiroviaRepository.AppSystemRepo.AddBook(newTranslationEntity, bk, bookNames[bk]);
+							var osisBookId = bookData.Attribute(osisIdAttribute).Value;
+							var book = Constants.OsisBooks[osisBookId];
+							MiroviaRepository.AppSystemRepo.AddBook(newTranslationEntity, book, bookNames[book]);
 							foreach (var chapterData in bookData.Elements(chapter))
 							{
 								var lastVerse = 0;
@@ -232,13 +231,12 @@ namespace SylaVo.BusinessLogic.Reader
 									// offsets +1, +1, +2.
 									verseId += v - lastVerse;
 									lastVerse = v;
-									var t = verseData.Value;
-									MiroviaRepository.AppSystemRepo.AddText(newTranslationEntity, verseId, t);
+									MiroviaRepository.AppSystemRepo.AddText(newTranslationEntity, verseId, verseData.Value);
 								}
 							}
 
 							MiroviaRepository.AppSystemRepo.CommitBatch();
-							var progress = (int)bk * 100 / Constants.NumBooks;
+							var progress = (int)book * 100 / Constants.NumBooks;
 							updateProgress?.Invoke(progress, newTranslationEntity.Name);
 						}
 					}
