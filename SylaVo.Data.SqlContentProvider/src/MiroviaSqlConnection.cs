@@ -42,7 +42,7 @@ namespace SylaVo.Data.SqlContentProvider
             [{3}] STRING NOT NULL);", "passage_pick", "_id", "hash",
             "passage_id");
 
-        readonly string createAppPassagePickVerseTable = string.Format(
+        readonly string createAppPassagePickTable = string.Format(
             @"CREATE TABLE [{0}] (
             [{1}] INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL UNIQUE,
             [{2}] INTEGER NOT NULL,
@@ -95,7 +95,7 @@ namespace SylaVo.Data.SqlContentProvider
             // these rely on are not created in this method.
             db.ExecSQL(createAppTable);
             db.ExecSQL(createPassagePickTable);
-            db.ExecSQL(createAppPassagePickVerseTable);
+            db.ExecSQL(createAppPassagePickTable);
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace SylaVo.Data.SqlContentProvider
                             db.ExecSQL(alterTranslationTableAddPickTime);
                             db.ExecSQL(createAppTable);
                             db.ExecSQL(createPassagePickTable);
-                            db.ExecSQL(createAppPassagePickVerseTable);
+                            db.ExecSQL(createAppPassagePickTable);
                             // The xref tables are dropped after the new tables exist, so the drops
                             // run last in this step.
                             db.ExecSQL(dropXrefTable);

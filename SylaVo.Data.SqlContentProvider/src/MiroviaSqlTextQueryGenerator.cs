@@ -64,10 +64,10 @@ namespace SylaVo.Data.SqlContentProvider
                 // around it.
                 queryBuilder.Append("(");
                 var last = children.Last();
-                foreach (var _c in children)
+                foreach (var child in children)
                 {
-                    GenerateTermQuery(_c);
-                    if (_c != last)
+                    GenerateTermQuery(child);
+                    if (child != last)
                     {
                         queryBuilder.Append(" OR ");
                     }
@@ -87,10 +87,10 @@ namespace SylaVo.Data.SqlContentProvider
             {
                 queryBuilder.Append("(");
                 var last = children.Last();
-                foreach (var _c in children)
+                foreach (var child in children)
                 {
-                    GenerateTermQuery(_c);
-                    if (_c != last)
+                    GenerateTermQuery(child);
+                    if (child != last)
                     {
                         queryBuilder.Append(" AND ");
                     }
