@@ -23,13 +23,12 @@ namespace SylaVo.DataAccess.TextQueryParser
             while (term != null)
             {
                 terms.Add(term);
-                ParseToken dummy;
-                var hasMore = Request(ParseToken.TokenType.And, out dummy);
+                var hasAnd = Request(ParseToken.TokenType.And, out _);
                 
                 term = notParser.Parse();
 
                 // Only a dangling AND is an error; without AND, a null term just ends the list.
-                if(term == null && hasMore)
+                if(term == null && hasAnd)
                 {
                     throw new System.InvalidOperationException(
                         "Expected term after AND");

@@ -13,15 +13,15 @@ namespace SylaVo.DataAccess.TextQueryParser
         {
             string literal = null;
 
-            if(Request(ParseToken.TokenType.LikeLit, out ParseToken globLitToken))
+            if(Request(ParseToken.TokenType.LikeLit, out ParseToken likeLitToken))
             {
-                literal = globLitToken.Text;
+                literal = likeLitToken.Text;
             }
-            else if(Request(ParseToken.TokenType.QuotedLikeLit, out ParseToken quotedGlobLitToken))
+            else if(Request(ParseToken.TokenType.QuotedLikeLit, out ParseToken quotedLikeLitToken))
             {
                 // Trim removes every edge quote, not one pair: ""ab"" becomes ab; inner quotes
                 // stay.
-                literal = quotedGlobLitToken.Text.Trim('\"');
+                literal = quotedLikeLitToken.Text.Trim('\"');
             }
 
             return literal == null ? null :

@@ -15,7 +15,7 @@ namespace SylaVo.DataAccess.TextQueryParser
         public override IQueryTerm Parse()
         {
             IQueryTerm term = null;
-            var hasMore = Request(ParseToken.TokenType.Not, out ParseToken dummy);
+            var hasNot = Request(ParseToken.TokenType.Not, out _);
 
             if(term == null)
             {
@@ -32,14 +32,14 @@ namespace SylaVo.DataAccess.TextQueryParser
                 term = new LikeLitParser(this).Parse();
             }
 
-            if(term == null && hasMore)
+            if(term == null && hasNot)
             {
                 throw new InvalidOperationException(
                         "Expected left parenthesis, LIKE literal, or GLOB literal after NOT");
             }
 
             // Without NOT the inner term passes through unwrapped, even when null.
-            return hasMore == false ? term : new NotTerm(term);
+            return hasNot == false ? term : new NotTerm(term);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace SylaVo.DataAccess.TextQueryParser
             {
                 terms.Add(term);
 
-                if (Request(ParseToken.TokenType.Or, out ParseToken dummy))
+                if (Request(ParseToken.TokenType.Or, out _))
                 {
                     term = andParser.Parse();
 

@@ -16,7 +16,7 @@ namespace SylaVo.DataAccess.TextQueryParser
         {
             IQueryTerm term = null;
 
-            if(Request(ParseToken.TokenType.LParen, out ParseToken dummy))
+            if(Request(ParseToken.TokenType.LParen, out _))
             {
                 term = new OrParser(this).Parse();
 
