@@ -148,19 +148,17 @@ namespace SylaVo.DataAccess
             {
                 using (new WriteLockScope())
                 {
-                    // Here "lastBook" holds book number 1 and "firstBook" holds the highest book
-                    // number this translation has. The names are used as they stand.
                     var lastBookNum = Constants.NumBooks;
-                    var lastBook = this.db.ReadTranslationBook(translationId, 1);
-                    if (lastBook != null)
+                    var firstBook = this.db.ReadTranslationBook(translationId, 1);
+                    if (firstBook != null)
                     {
-                        var firstBook = this.db.ReadTranslationBook(translationId, lastBookNum);
+                        var lastBook = this.db.ReadTranslationBook(translationId, lastBookNum);
                         // Walks down from book 66 until a book is found for this translation. Book
                         // 1 exists here, so the loop stops by number 1 at the latest.
-                        while (firstBook == null)
+                        while (lastBook == null)
                         {
                             lastBookNum--;
-                            firstBook = this.db.ReadTranslationBook(translationId, lastBookNum);
+                            lastBook = this.db.ReadTranslationBook(translationId, lastBookNum);
                         }
                         
                         // Looks up the text for verse id 1 as the start of the range. When it is
@@ -189,7 +187,7 @@ namespace SylaVo.DataAccess
                         
                         // Books are likewise deleted as the id range between book 1's row and the
                         // highest book's row.
-                        this.db.DeleteBooks(lastBook.Id, firstBook.Id);
+                        this.db.DeleteBooks(firstBook.Id, lastBook.Id);
                     }
                     this.db.DeleteTranslation(translationId);
                 }
@@ -730,7 +728,7 @@ namespace SylaVo.DataAccess
             }
             // This tests the enum's numeric value, so casts of undefined numbers are rejected as
             // well. Valid books are numbered 1 to 66.
-            if ((int) book < 1 || (int) book > 66)
+            if ((int) book < 1 || (int) book > Constants.NumBooks)
             {
                 throw new InvalidOperationException("Book number must be between 1 and 66 inclusive");
             }
@@ -747,7 +745,7 @@ namespace SylaVo.DataAccess
         
         private void ValidateChapter(Constants.Book book, int number)
         {
-            if ((int) book < 1 || (int) book > 66)
+            if ((int) book < 1 || (int) book > Constants.NumBooks)
             {
                 throw new InvalidOperationException("Book number must be between 1 and 66 inclusive");
             }
