@@ -96,13 +96,11 @@ namespace SylaVo.DataAccess
         
         public ReadOnlyCollection<TranslationEntity> GetTranslations()
         {
-            {
-                var translations = this.db.ReadTranslations();
-                return (translations
-                            ?.Select(translationData => new TranslationEntity(this, translationData))
-                            .ToList() ?? new List<TranslationEntity>())
-                    .AsReadOnly();
-            }
+            var translations = this.db.ReadTranslations();
+            return (translations
+                        ?.Select(translationData => new TranslationEntity(this, translationData))
+                        .ToList() ?? new List<TranslationEntity>())
+                .AsReadOnly();
         }
 
         /// <summary>
@@ -126,10 +124,8 @@ namespace SylaVo.DataAccess
         
         public TranslationEntity GetLastTranslation()
         {
-            {
-                var translationData = this.db.ReadLastTranslation();
-                return translationData != null ? new TranslationEntity(this, translationData) : null;
-            }
+            var translationData = this.db.ReadLastTranslation();
+            return translationData != null ? new TranslationEntity(this, translationData) : null;
         }
         
         public void RemoveTranslation(TranslationEntity translationEntity)
@@ -205,21 +201,17 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<BookEntity> GetBooks()
         {
-            {
-                var books = this.db.ReadBooks();
-                return (books
-                            ?.Select(bookData => new BookEntity(this, bookData, null))
-                            .ToList() ?? new List<BookEntity>())
-                    .AsReadOnly();
-            }
+            var books = this.db.ReadBooks();
+            return (books
+                        ?.Select(bookData => new BookEntity(this, bookData, null))
+                        .ToList() ?? new List<BookEntity>())
+                .AsReadOnly();
         }
 
         public BookEntity GetBook(int bookId)
         {
-            {
-                var bookData = this.db.ReadBook(bookId);
-                return bookData != null ? new BookEntity(this, bookData, null) : null;
-            }
+            var bookData = this.db.ReadBook(bookId);
+            return bookData != null ? new BookEntity(this, bookData, null) : null;
         }
         
         public void RemoveBook(BookEntity bookEntity)
@@ -246,28 +238,24 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<ChapterEntity> GetChapters()
         {
-            {
-                var chapters = this.db.ReadChapters();
-                return (chapters
-                            ?.Select(chapterData => new ChapterEntity(this, chapterData))
-                            .ToList() ?? new List<ChapterEntity>())
-                    .AsReadOnly();
-            }
+            var chapters = this.db.ReadChapters();
+            return (chapters
+                        ?.Select(chapterData => new ChapterEntity(this, chapterData))
+                        .ToList() ?? new List<ChapterEntity>())
+                .AsReadOnly();
         }
 
         public ChapterEntity GetChapter(int chapterId)
         {
+            // Only reads the cache. Entries get there through CacheChapter, and a miss is not
+            // added here. A cache hit skips the database, so a chapter deleted later can still
+            // be returned from the cache.
+            if (!this.chapterCache.TryGetValue(chapterId, out ChapterEntity chapterEntity))
             {
-                // Only reads the cache. Entries get there through CacheChapter, and a miss is not
-                // added here. A cache hit skips the database, so a chapter deleted later can still
-                // be returned from the cache.
-                if (!this.chapterCache.TryGetValue(chapterId, out ChapterEntity chapterEntity))
-                {
-                    var chapterData = this.db.ReadChapter(chapterId);
-                    chapterEntity = chapterData != null ? new ChapterEntity(this, chapterData) : null;
-                }
-                return chapterEntity;
+                var chapterData = this.db.ReadChapter(chapterId);
+                chapterEntity = chapterData != null ? new ChapterEntity(this, chapterData) : null;
             }
+            return chapterEntity;
         }
 
         public void AddVerse(int chapterId, int number)
@@ -281,34 +269,28 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<VerseEntity> GetVerses()
         {
-            {
-                var verses = this.db.ReadVerses();
-                return (verses
-                            ?.Select(verseData => new VerseEntity(this, verseData, null))
-                            .ToList() ?? new List<VerseEntity>())
-                    .AsReadOnly();
-            }
+            var verses = this.db.ReadVerses();
+            return (verses
+                        ?.Select(verseData => new VerseEntity(this, verseData, null))
+                        .ToList() ?? new List<VerseEntity>())
+                .AsReadOnly();
         }
 
         public VerseEntity GetVerse(int verseId)
         {
+            // As with chapters, a miss is not cached here; only CacheVerse fills this cache.
+            if (!this.verseCache.TryGetValue(verseId, out VerseEntity verseEntity))
             {
-                // As with chapters, a miss is not cached here; only CacheVerse fills this cache.
-                if (!this.verseCache.TryGetValue(verseId, out VerseEntity verseEntity))
-                {
-                    var verseData = this.db.ReadVerse(verseId);
-                    verseEntity = verseData != null ? new VerseEntity(this, verseData, null) : null;
-                }
-                return verseEntity;
+                var verseData = this.db.ReadVerse(verseId);
+                verseEntity = verseData != null ? new VerseEntity(this, verseData, null) : null;
             }
+            return verseEntity;
         }
 
         public VerseEntity GetVerse(Constants.Book book, int chapterNumber, int verseNumber)
         {
-            {
-                var verseData = this.db.ReadVerse((int) book, chapterNumber, verseNumber);
-                return verseData != null ? new VerseEntity(this, verseData, null) : null;
-            }
+            var verseData = this.db.ReadVerse((int) book, chapterNumber, verseNumber);
+            return verseData != null ? new VerseEntity(this, verseData, null) : null;
         }
         
         public void AddText(TranslationEntity translationEntity, int verseId, string text)
@@ -324,34 +306,30 @@ namespace SylaVo.DataAccess
             TranslationEntity translationEntity, VerseEntity begin, VerseEntity end,
             IQueryTerm searchQuery = null)
         {
-            {
-                // The filter is null, meaning no filtering, only when there is no translation, no
-                // search query and at least one range end is missing. A range needs both begin and
-                // end, but a lone end id is still passed through when a translation or query is
-                // set.
-                var filter = translationEntity == null && (begin == null || end == null) && searchQuery == null
-                    ? null
-                    : new TextFilterData()
-                    {
-                        TranslationId = translationEntity?.Id,
-                        BeginVerseId = begin?.Id,
-                        EndVerseId = end?.Id,
-                        TextQuery = searchQuery
-                    };
-                var textDataList = this.db.ReadTexts(filter);
-                return (textDataList
-                            ?.Select(textData => new TextEntity(this, textData, null, null))
-                            .ToList() ?? new List<TextEntity>())
-                    .AsReadOnly();
-            }
+            // The filter is null, meaning no filtering, only when there is no translation, no
+            // search query and at least one range end is missing. A range needs both begin and
+            // end, but a lone end id is still passed through when a translation or query is
+            // set.
+            var filter = translationEntity == null && (begin == null || end == null) && searchQuery == null
+                ? null
+                : new TextFilterData()
+                {
+                    TranslationId = translationEntity?.Id,
+                    BeginVerseId = begin?.Id,
+                    EndVerseId = end?.Id,
+                    TextQuery = searchQuery
+                };
+            var textDataList = this.db.ReadTexts(filter);
+            return (textDataList
+                        ?.Select(textData => new TextEntity(this, textData, null, null))
+                        .ToList() ?? new List<TextEntity>())
+                .AsReadOnly();
         }
         
         public TextEntity GetText(int textId)
         {
-            {
-                var textData = this.db.ReadText(textId);
-                return textData != null ? new TextEntity(this, textData, null, null) : null;
-            }
+            var textData = this.db.ReadText(textId);
+            return textData != null ? new TextEntity(this, textData, null, null) : null;
         }
         
         public void RemoveText(TextEntity textEntity)
@@ -386,28 +364,22 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<AppEntity> GetApps()
         {
-            {
-                var apps = this.db.ReadApps();
-                return (apps?.Select(appData => new AppEntity(this, appData)).ToList() 
-                           ?? new List<AppEntity>())
-                    .AsReadOnly();
-            }
+            var apps = this.db.ReadApps();
+            return (apps?.Select(appData => new AppEntity(this, appData)).ToList() 
+                       ?? new List<AppEntity>())
+                .AsReadOnly();
         }
 
         public AppEntity GetApp(int appId)
         {
-            {
-                var appData = this.db.ReadApp(appId);
-                return appData != null ? new AppEntity(this, appData) : null;
-            }
+            var appData = this.db.ReadApp(appId);
+            return appData != null ? new AppEntity(this, appData) : null;
         }
         
         public AppEntity GetApp(string name)
         {
-            {
-                var appData = this.db.ReadApp(name);
-                return appData != null ? new AppEntity(this, appData) : null;
-            }
+            var appData = this.db.ReadApp(name);
+            return appData != null ? new AppEntity(this, appData) : null;
         }
         
         public void RemoveApp(AppEntity appEntity)
@@ -442,13 +414,11 @@ namespace SylaVo.DataAccess
 
         public ReadOnlyCollection<PassagePickEntity> GetPassagePicks()
         {
-            {
-                var passagePicks = this.db.ReadPassagePicks();
-                return (passagePicks
-                            ?.Select(passagePickData => new PassagePickEntity(this, passagePickData))
-                            .ToList() ?? new List<PassagePickEntity>())
-                    .AsReadOnly();
-            }
+            var passagePicks = this.db.ReadPassagePicks();
+            return (passagePicks
+                        ?.Select(passagePickData => new PassagePickEntity(this, passagePickData))
+                        .ToList() ?? new List<PassagePickEntity>())
+                .AsReadOnly();
         }
 
         /// <summary>
@@ -458,49 +428,43 @@ namespace SylaVo.DataAccess
         /// </summary>
         public ReadOnlyCollection<PassagePickEntity> GetRecentPassagePicks(AppEntity appEntity)
         {
+            var passagePicks = new List<PassagePickEntity>();
+            var offset = 0;
+            var limit = 20;
+            var numPassagePicks = limit;
+            // Stops once 10 are gathered or when a page comes back empty or null. A short but
+            // non-empty page still triggers one more read.
+            while (numPassagePicks > 0 && passagePicks.Count < 10)
             {
-                var passagePicks = new List<PassagePickEntity>();
-                var offset = 0;
-                var limit = 20;
-                var numPassagePicks = limit;
-                // Stops once 10 are gathered or when a page comes back empty or null. A short but
-                // non-empty page still triggers one more read.
-                while (numPassagePicks > 0 && passagePicks.Count < 10)
+                var newPassagePicks = this.db.ReadRecentPassagePicks(appEntity.Id, offset, limit);
+                numPassagePicks = newPassagePicks?.Count ?? 0;
+                if (numPassagePicks > 0)
                 {
-                    var newPassagePicks = this.db.ReadRecentPassagePicks(appEntity.Id, offset, limit);
-                    numPassagePicks = newPassagePicks?.Count ?? 0;
-                    if (numPassagePicks > 0)
+                    foreach (var passagePick in newPassagePicks)
                     {
-                        foreach (var passagePick in newPassagePicks)
+                        // Skips duplicates by id. Each check scans the list, which holds at
+                        // most 10 items.
+                        if (passagePicks.Count < 10 && !passagePicks.Any(p => p.Id == passagePick.Id))
                         {
-                            // Skips duplicates by id. Each check scans the list, which holds at
-                            // most 10 items.
-                            if (passagePicks.Count < 10 && !passagePicks.Any(p => p.Id == passagePick.Id))
-                            {
-                                passagePicks.Add(new PassagePickEntity(this, passagePick));
-                            }
+                            passagePicks.Add(new PassagePickEntity(this, passagePick));
                         }
                     }
-                    offset += limit;
                 }
-                return passagePicks.AsReadOnly();
+                offset += limit;
             }
+            return passagePicks.AsReadOnly();
         }
         
         public PassagePickEntity GetPassagePick(int passagePickId)
         {
-            {
-                var passagePickData = this.db.ReadPassagePick(passagePickId);
-                return passagePickData != null ? new PassagePickEntity(this, passagePickData) : null;
-            }
+            var passagePickData = this.db.ReadPassagePick(passagePickId);
+            return passagePickData != null ? new PassagePickEntity(this, passagePickData) : null;
         }
         
         public PassagePickEntity GetLastPassagePick(AppEntity appEntity)
         {
-            {
-                var passagePickData = this.db.ReadLastPassagePick(appEntity.Id);
-                return passagePickData != null ? new PassagePickEntity(this, passagePickData) : null;
-            }
+            var passagePickData = this.db.ReadLastPassagePick(appEntity.Id);
+            return passagePickData != null ? new PassagePickEntity(this, passagePickData) : null;
         }
         
         public void RemovePassagePick(PassagePickEntity passagePickEntity)
@@ -549,56 +513,44 @@ namespace SylaVo.DataAccess
         
         public ChapterEntity GetBookChapter(Constants.Book book, int chapterNumber)
         {
-            {
-                var chapterData = this.db.ReadBookChapter((int) book, chapterNumber);
-                return chapterData != null ? new ChapterEntity(this, chapterData) : null;
-            }
+            var chapterData = this.db.ReadBookChapter((int) book, chapterNumber);
+            return chapterData != null ? new ChapterEntity(this, chapterData) : null;
         }
 
         public VerseEntity GetChapterVerse(ChapterEntity chapterEntity, int verseNumber)
         {
-            {
-                var verseData = this.db.ReadChapterVerse(chapterEntity.Id, verseNumber);
-                return verseData != null ? new VerseEntity(this, verseData, null) : null;
-            }
+            var verseData = this.db.ReadChapterVerse(chapterEntity.Id, verseNumber);
+            return verseData != null ? new VerseEntity(this, verseData, null) : null;
         }
 
         public ReadOnlyCollection<VerseEntity> GetVerses(int beginVerseId, int endVerseId)
         {
-            {
-                var verses = this.db.ReadVerses(beginVerseId, endVerseId);
-                return (verses
-                            ?.Select(verseData => new VerseEntity(this, verseData, null))
-                            .ToList() ?? new List<VerseEntity>())
-                    .AsReadOnly();
-            }
+            var verses = this.db.ReadVerses(beginVerseId, endVerseId);
+            return (verses
+                        ?.Select(verseData => new VerseEntity(this, verseData, null))
+                        .ToList() ?? new List<VerseEntity>())
+                .AsReadOnly();
         }
 
         internal ReadOnlyCollection<BookEntity> GetTranslationBooks(TranslationEntity translationEntity)
         {
-            {
-                var books = this.db.ReadTranslationBooks(translationEntity.Id);
-                return (books
-                            ?.Select(bookData => new BookEntity(this, bookData, translationEntity))
-                            .ToList() ?? new List<BookEntity>())
-                    .AsReadOnly();
-            }
+            var books = this.db.ReadTranslationBooks(translationEntity.Id);
+            return (books
+                        ?.Select(bookData => new BookEntity(this, bookData, translationEntity))
+                        .ToList() ?? new List<BookEntity>())
+                .AsReadOnly();
         }
         
         internal BookEntity GetTranslationBook(TranslationEntity translationEntity, Constants.Book book)
         {
-            {
-                var bookData = this.db.ReadTranslationBook(translationEntity.Id, (int) book);
-                return bookData != null ? new BookEntity(this, bookData, translationEntity) : null;
-            }
+            var bookData = this.db.ReadTranslationBook(translationEntity.Id, (int) book);
+            return bookData != null ? new BookEntity(this, bookData, translationEntity) : null;
         }
         
         internal TranslationEntity GetBookTranslation(BookEntity bookEntity)
         {
-            {
-                var translationData = this.db.ReadBookTranslation(bookEntity.Id);
-                return translationData != null ? new TranslationEntity(this, translationData) : null;
-            }
+            var translationData = this.db.ReadBookTranslation(bookEntity.Id);
+            return translationData != null ? new TranslationEntity(this, translationData) : null;
         }
         
         /// <summary>
@@ -611,13 +563,11 @@ namespace SylaVo.DataAccess
         
         internal ReadOnlyCollection<ChapterEntity> GetBookChapters(BookEntity bookEntity)
         {
-            {
-                var chapters = this.db.ReadBookChapters((int) bookEntity.Book);
-                return (chapters
-                            ?.Select(chapterData => new ChapterEntity(this, chapterData))
-                            .ToList() ?? new List<ChapterEntity>())
-                    .AsReadOnly();
-            }
+            var chapters = this.db.ReadBookChapters((int) bookEntity.Book);
+            return (chapters
+                        ?.Select(chapterData => new ChapterEntity(this, chapterData))
+                        .ToList() ?? new List<ChapterEntity>())
+                .AsReadOnly();
         }
         
         internal void CacheVerse(VerseEntity verseEntity)
@@ -627,21 +577,17 @@ namespace SylaVo.DataAccess
 
         internal ReadOnlyCollection<VerseEntity> GetChapterVerses(ChapterEntity chapterEntity)
         {
-            {
-                var verses = this.db.ReadChapterVerses(chapterEntity.Id);
-                return (verses
-                            ?.Select(verseData => new VerseEntity(this, verseData, chapterEntity))
-                            .ToList() ?? new List<VerseEntity>())
-                    .AsReadOnly();
-            }
+            var verses = this.db.ReadChapterVerses(chapterEntity.Id);
+            return (verses
+                        ?.Select(verseData => new VerseEntity(this, verseData, chapterEntity))
+                        .ToList() ?? new List<VerseEntity>())
+                .AsReadOnly();
         }
 
         internal ChapterEntity GetVerseChapter(VerseEntity verseEntity)
         {
-            {
-                var chapterData = this.db.ReadVerseChapter(verseEntity.Id);
-                return chapterData != null ? new ChapterEntity(this, chapterData) : null;
-            }
+            var chapterData = this.db.ReadVerseChapter(verseEntity.Id);
+            return chapterData != null ? new ChapterEntity(this, chapterData) : null;
         }
         
         internal void CacheText(TextEntity textEntity)
@@ -656,33 +602,27 @@ namespace SylaVo.DataAccess
         
         internal TextEntity GetText(TranslationEntity translationEntity, VerseEntity verseEntity)
         {
+            if (!this.textCache.TryGetValue(new Tuple<int, int>(translationEntity.Id, verseEntity.Id),
+                    out TextEntity textEntity))
             {
-                if (!this.textCache.TryGetValue(new Tuple<int, int>(translationEntity.Id, verseEntity.Id),
-                        out TextEntity textEntity))
-                {
-                    var textData = this.db.ReadTranslationVerseText(translationEntity.Id, verseEntity.Id);
-                    // On a miss the entity is built with the given translation and verse, but it
-                    // is not cached here.
-                    textEntity = textData != null ? new TextEntity(this, textData, translationEntity, verseEntity) : null;
-                }
-                return textEntity;
+                var textData = this.db.ReadTranslationVerseText(translationEntity.Id, verseEntity.Id);
+                // On a miss the entity is built with the given translation and verse, but it
+                // is not cached here.
+                textEntity = textData != null ? new TextEntity(this, textData, translationEntity, verseEntity) : null;
             }
+            return textEntity;
         }
         
         internal TranslationEntity GetTextTranslation(TextEntity textEntity)
         {
-            {
-                var translationData = this.db.ReadTextTranslation(textEntity.Id);
-                return translationData != null ? new TranslationEntity(this, translationData) : null;
-            }
+            var translationData = this.db.ReadTextTranslation(textEntity.Id);
+            return translationData != null ? new TranslationEntity(this, translationData) : null;
         }
 
         internal VerseEntity GetTextVerse(TextEntity textEntity)
         {
-            {
-                var verseData = this.db.ReadTextVerse(textEntity.Id);
-                return verseData != null ? new VerseEntity(this, verseData, null) : null;
-            }
+            var verseData = this.db.ReadTextVerse(textEntity.Id);
+            return verseData != null ? new VerseEntity(this, verseData, null) : null;
         }
 
         /// <summary>
